@@ -8,7 +8,7 @@ using System.Resources;
 using System.Net.NetworkInformation;
 using SelroNor;
 using LorroTo;
-using TelviVioMib;
+using SoftPlugMib;
 
 
 namespace LorroTo {
@@ -111,7 +111,7 @@ namespace LorroTo {
 
             StringBuilder textAide = new StringBuilder(256);
 
-            if (_station.StaIsTelviVio) {
+            if (_station.StaIsSoftPlug) {
                 textAide.Append(mainForm.RM.GetString("Station.Aide.001"));
             }
 
@@ -183,7 +183,7 @@ namespace LorroTo {
 
             // A station on the local pseudo NetPlug shows a fixed local network label instead of a
             // segment name.
-            if (_station.StaNetPlug == TelviVio.NetPlugs.PseudoNetPlugLocale) {
+            if (_station.StaNetPlug == SoftPlug.NetPlugs.PseudoNetPlugLocale) {
                 // Station Locale
                 IhmStationSegmentName.Text = mainForm.RM.GetString("Station.Show.LocalNetwork");
             }
@@ -381,8 +381,8 @@ namespace LorroTo {
                 // ConfigModif and TreeModif.Stations are set before IhmChangeTree. This is the
                 // same sequence every edit in this panel uses so that the tree and the saved
                 // config are refreshed.
-                TelviVio.ConfigModif = true;
-                TelviVio.TreeModif.Stations = true;
+                SoftPlug.ConfigModif = true;
+                SoftPlug.TreeModif.Stations = true;
                 mainForm.IhmChangeTree();
             }
         }
@@ -635,7 +635,7 @@ namespace LorroTo {
 
                 // Names must be unique across all stations. Renaming to a name held by another
                 // station is refused.
-                if (TelviVio.Stations.GetStationByName(newName) != null) {
+                if (SoftPlug.Stations.GetStationByName(newName) != null) {
                     // Le nom choisi est déjà utilisé sur une autre station
                     Message.Err(mainForm.RM.GetString("Station.Renommer.Err002"));
                     return;
@@ -646,8 +646,8 @@ namespace LorroTo {
                 // discovered before.
                 _station.StaConfig = true;
 
-                TelviVio.ConfigModif = true;
-                TelviVio.TreeModif.Stations = true;
+                SoftPlug.ConfigModif = true;
+                SoftPlug.TreeModif.Stations = true;
                 mainForm.IhmChangeTree();
             }
 
@@ -690,9 +690,9 @@ namespace LorroTo {
                 // A null StaMacAddr always counts as a MAC change, so CompareBytes is never called
                 // on a null address.
                 if ((_station.StaMacAddr == null)
-                    || !TelviVioComp.CompareBytes(_station.StaMacAddr.GetAddressBytes(), pnewMacAddr.GetAddressBytes())) {
+                    || !SoftPlugComp.CompareBytes(_station.StaMacAddr.GetAddressBytes(), pnewMacAddr.GetAddressBytes())) {
                     // Changement de Mac
-                    staToSuppr = TelviVio.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
+                    staToSuppr = SoftPlug.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
                     // A station that already has this MAC and is configured blocks the change. One
                     // that was only discovered is removed further down, and its place is taken.
                     if (staToSuppr != null) {
@@ -729,10 +729,10 @@ namespace LorroTo {
                     if (staToSuppr != null) {
                         // suppression de la station associée à la nouvelle adresse mac
                         try {
-                            TelviVio.Stations.Remove(staToSuppr);
+                            SoftPlug.Stations.Remove(staToSuppr);
                         }
                         catch (Exception e) {
-                            TelviVioLogger.Info("ModifierStation " + _station.StaMacAddrStr
+                            SoftPlugLogger.Info("ModifierStation " + _station.StaMacAddrStr
                                             + " avec la mac de " + staToSuppr.StaMacAddrStr, e);
                             Message.Err(String.Format(mainForm.RM.GetString("Station.Modifier.Err002")
                                         , staToSuppr.StaMacAddrStr));
@@ -750,8 +750,8 @@ namespace LorroTo {
 
                 _station.StaConfig = true;
 
-                TelviVio.ConfigModif = true;
-                TelviVio.TreeModif.Stations = true;
+                SoftPlug.ConfigModif = true;
+                SoftPlug.TreeModif.Stations = true;
                 mainForm.IhmChangeTree();
             }
 
@@ -780,7 +780,7 @@ namespace LorroTo {
                 // Ne rien changer
                 Message.Err(mainForm.RM.GetString("Station.Renommer.Err001"));
             }
-            else if (TelviVio.Stations.GetStationByName(nom) != null) {
+            else if (SoftPlug.Stations.GetStationByName(nom) != null) {
                 // Le nom choisi est déjà utilisé sur une autre station
                 Message.Err(mainForm.RM.GetString("Station.Renommer.Err002"));
             }
@@ -802,7 +802,7 @@ namespace LorroTo {
                     }
                     
                     // test si une station connue a déjà cette idant
-                    Station staAvecMemeMac = TelviVio.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
+                    Station staAvecMemeMac = SoftPlug.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
                     // A station with the same MAC blocks creation if it is configured or present.
                     // Otherwise it is removed and the lookup is run again, so a second match still
                     // refuses creation.
@@ -813,9 +813,9 @@ namespace LorroTo {
                             return;
                         }
                         // la station trouvée n'était pas présente et non configurée donc on la supprime
-                        TelviVio.Stations.Remove(staAvecMemeMac);
+                        SoftPlug.Stations.Remove(staAvecMemeMac);
 
-                        staAvecMemeMac = TelviVio.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
+                        staAvecMemeMac = SoftPlug.Stations.GetStationByMacAddr(pnewMacAddr.GetAddressBytes());
                         if (staAvecMemeMac != null) {
                             Message.Err(String.Format(mainForm.RM.GetString("Station.Modifier.Err002"), staAvecMemeMac.StaName));
                             return;
@@ -845,7 +845,7 @@ namespace LorroTo {
                     }
 
                     if (sta != null) {
-                        TelviVio.Stations.Add(sta);
+                        SoftPlug.Stations.Add(sta);
                     }
                 }
                 catch {
@@ -856,8 +856,8 @@ namespace LorroTo {
                 // it would throw.
                 sta.StaConfig = true;
 
-                TelviVio.ConfigModif = true;
-                TelviVio.TreeModif.Stations = true;
+                SoftPlug.ConfigModif = true;
+                SoftPlug.TreeModif.Stations = true;
                 mainForm.IhmChangeTree();
 
                 ShowStation(sta);
@@ -910,9 +910,9 @@ namespace LorroTo {
         private void SupprimerStation(StationForm _stationForm, Station _station) {
             // After deletion the station no longer exists, so the panel is hidden instead of shown
             // again.
-            TelviVio.Stations.Remove(_station);
-            TelviVio.ConfigModif = true;
-            TelviVio.TreeModif.Stations = true;
+            SoftPlug.Stations.Remove(_station);
+            SoftPlug.ConfigModif = true;
+            SoftPlug.TreeModif.Stations = true;
             mainForm.IhmChangeTree();
 
             mainForm.HideAllRightPanels();
@@ -928,7 +928,7 @@ namespace LorroTo {
                     Debug.Write("Station " + _station.StaName);
                     if (stationVideoForm.Modifier( _stationForm.stationVideoForm, ((StationIpVideo)_station) )) {
                         _station.StaConfig = true;
-                        TelviVio.ConfigModif = true;
+                        SoftPlug.ConfigModif = true;
                     }
                 }
 
@@ -939,7 +939,7 @@ namespace LorroTo {
                     Debug.Write("Station " + _station.StaName);
                     if (stationWifiForm.Modifier(_stationForm.stationWifiForm, ((StationIpWifi)_station))) {
                         _station.StaConfig = true;
-                        TelviVio.ConfigModif = true;
+                        SoftPlug.ConfigModif = true;
                     }
                 }
 
@@ -969,7 +969,7 @@ namespace LorroTo {
         /// </summary>
         private void IhmStationOKClick(object sender, EventArgs e) {
             if (stationFormEnModif == null) {
-                TelviVioLogger.Info("IhmStationOKClick : stationFormEnModif nul");
+                SoftPlugLogger.Info("IhmStationOKClick : stationFormEnModif nul");
                 return;
             }
 
@@ -978,14 +978,14 @@ namespace LorroTo {
             if ((ActionType)stationFormEnModif.IhmStationOK.Tag == ActionType.NouvelleStation) {
                 // Vérifier que netPlugEnModif est bien initialisé
                 if ((netPlugEnModif == null) || (netPlugEnModif == null)) {
-                    TelviVioLogger.Info("IhmStationOKClick : netPlugEnModif n'est pas une NetPlug valide");
+                    SoftPlugLogger.Info("IhmStationOKClick : netPlugEnModif n'est pas une NetPlug valide");
                     return;
                 }
             }
             else {
                 // Vérifier que stationEnModif est bien initialisé
                 if ((stationEnModif == null) || (stationEnModif == null)) {
-                    TelviVioLogger.Info("IhmStationOKClick : stationEnModif n'est pas une station valide");
+                    SoftPlugLogger.Info("IhmStationOKClick : stationEnModif n'est pas une station valide");
                     return;
                 }
             }

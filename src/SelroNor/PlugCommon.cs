@@ -6,7 +6,7 @@ using System.Windows.Forms;
 namespace SelroNor
 {
     //------------------------------------------
-    public class TelviVioLogger
+    public class SoftPlugLogger
     {
 		/// <summary>
 		/// Set only by Init. Until it runs the paths are null, so every write lands in the catch
@@ -16,7 +16,7 @@ namespace SelroNor
 		private static string	DebugFile;
         public static int       DebugLevel;
 
-        static TelviVioLogger ()
+        static SoftPlugLogger ()
         {
             DebugLevel = 0;
         }
@@ -40,7 +40,7 @@ namespace SelroNor
             InfoFile = _fileInfo;
             DebugFile = _fileDebug;
 
-            Debug.WriteLine ("TelviVioLogger init info=" + InfoFile + " debug=" + DebugFile);
+            Debug.WriteLine ("SoftPlugLogger init info=" + InfoFile + " debug=" + DebugFile);
 
             // Any failure while rotating is only reported to debug output, and later writes append
             // to the existing file.
@@ -49,7 +49,7 @@ namespace SelroNor
                     // A log over 2,000,000 bytes is moved to name.old once per Init, so only one
                     // old generation is kept.
                     if (new FileInfo(InfoFile).Length > 2000000) {
-                        Debug.WriteLine("TelviVioLogger rename file=" + InfoFile);
+                        Debug.WriteLine("SoftPlugLogger rename file=" + InfoFile);
                         String  oldfile = InfoFile + ".old";
                         // File.Move throws if the target exists, so the previous .old is removed
                         // first.
@@ -59,14 +59,14 @@ namespace SelroNor
                 }
                 if (File.Exists(DebugFile)) {
                     if (new FileInfo (DebugFile).Length > 2000000) {
-                        Debug.WriteLine("TelviVioLogger rename file=" + DebugFile);
+                        Debug.WriteLine("SoftPlugLogger rename file=" + DebugFile);
                         String oldfile = DebugFile + ".old";
                         if (File.Exists(oldfile)) File.Delete (oldfile);
                         File.Move (DebugFile, oldfile);
                     }
                 }
             } catch (Exception e) {
-                Debug.WriteLine ("TelviVioLogger.init trap=" + e.Message);
+                Debug.WriteLine ("SoftPlugLogger.init trap=" + e.Message);
             }
         }
 
@@ -133,8 +133,8 @@ namespace SelroNor
 	//---------------------------------------------------------------------------
 	// compare set of bytes
 	//---------------------------------------------------------------------------
-	public class TelviVioComp {
-		public TelviVioComp()
+	public class SoftPlugComp {
+		public SoftPlugComp()
 		{
 		}
 		static public bool	CompareBytes (byte[] _b1, byte[] _b2) 

@@ -112,11 +112,11 @@ namespace SoftPlugEncryption
 		  static CSHA256Engine()
 		  {
 				 DAKSalt = new byte[] {
-														  0x01, 0x02, 0x03, 0x04,  0x05, 0x06, 0x07, 0x08
+														  0x08, 0x85, 0x6D, 0xAF,  0x7C, 0xF5, 0x81, 0x85
 													 };
 
 				 NMKSalt = new byte[] {
-														  0x01, 0x02, 0x03, 0x04,  0x05, 0x06, 0x07, 0x09
+														  0x08, 0x85, 0x6D, 0xAF,  0x7C, 0xF5, 0x81, 0x86
 													 };
 
 				 // First byte 0x80 then zeros, so Finish can append 1..64 padding bytes from this
@@ -292,11 +292,11 @@ namespace SoftPlugEncryption
 				temp2 = F0(state1[a], state1[b], state1[c]);
 				temp2 = p1 + temp2;
 				state1[d] = state1[d] + temp1;
-				state1[h] = state1[h] + temp1 + temp2;
+				state1[h] = temp1 + temp2;
 		  }
 
 		  /// <summary>
-		  /// Round on state for rounds 16..63; it computes W[x] before using it.
+		  /// Round on the working copy state1 for rounds 16..63; it computes W[x] before using it.
 		  /// </summary>
 		  private void PR
 		  (uint a, uint b, uint c, uint d, uint e, uint f, uint g, uint h, uint x, uint K)
@@ -305,15 +305,15 @@ namespace SoftPlugEncryption
 				uint p1;
 				uint temp2;
 
-				temp1 = state[h] + S3(state[e]) + F1(state[e], state[f], state[g]) + K;
+				temp1 = state1[h] + S3(state1[e]) + F1(state1[e], state1[f], state1[g]) + K;
 				// W[x] must be built after the other terms and before it is added in.
 				R(x);
 				temp1 = temp1 + W[x];
-				p1 = S2(state[a]);
-				temp2 = F0(state[a], state[b], state[c]);
+				p1 = S2(state1[a]);
+				temp2 = F0(state1[a], state1[b], state1[c]);
 				temp2 = p1 + temp2;
-				state[d] = state[d] + temp1;
-				state[h] = state[h] + temp1 + temp2;
+				state1[d] = state1[d] + temp1;
+				state1[h] = temp1 + temp2;
 		  }
 
 		  private void Process(byte[] data)

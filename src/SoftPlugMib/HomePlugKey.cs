@@ -102,27 +102,21 @@ namespace SoftPlugMib
 			else
 			{
 				// The buffer is zero-filled, so a passphrase of at most 24 bytes is always
-				// followed by NUL bytes before it is passed to native code.
+				// followed by NUL bytes, where the engine's secret ends.
 				byte[] jiom = new Byte[65];
-				IntPtr sha256 = AV_CSHA256Engine();
+				CSHA256Engine sha256 = new CSHA256Engine();
 				Encoding ascie = System.Text.Encoding.ASCII;
 				byte[] bk = ascie.GetBytes(_key);
 				Array.Clear(jiom, 0, jiom.Length);
 				Array.Copy(bk, 0, jiom, 0, bk.Length);
-                IntPtr toto = Marshal.AllocHGlobal(jiom.Length);
-                Marshal.Copy(jiom, 0, toto, jiom.Length);
-                IntPtr nmk;
+                byte[] nmk;
                 if (_type == HomePlugKeyType.HomePlugAV_NMK)
-                	nmk = AV_HashNMK(sha256, toto);
+                	nmk = sha256.HashNMK(jiom);
                 else
-                	nmk = AV_HashDAK(sha256, toto);
-                // The native hash returns a pointer to a 16-byte result, which is copied out
-                // before the engine is deleted.
+                	nmk = sha256.HashDAK(jiom);
+                // The first 16 bytes of the 32-byte digest are the key.
                 _keyx=new Byte[HomePlugKeyFields.AV_NMK_LEN];
-                Marshal.Copy(nmk, _keyx, 0, _keyx.Length);
-                // on désaloue
-                Marshal.FreeHGlobal(toto);
-                AV_Delete(sha256);
+                Array.Copy(nmk, _keyx, _keyx.Length);
 			}
 
 			this.key = _key;

@@ -55,6 +55,14 @@ namespace SoftPlugMib
         _60HZ
     }
 
+    /// <summary>
+    /// Wi-Fi channels 1 to 13; _1 is 0, so member order fixes the numbers.
+    /// </summary>
+    public enum StationIpWifiCanal
+    {
+        _1, _2, _3, _4, _5, _6, _7, _8, _9, _10, _11, _12, _13
+    }
+
     public enum StationStatus
     {
         OK = 0x00,

@@ -88,6 +88,9 @@ namespace SoftPlugNetIf
                 intf += 1;
                 SoftPlugLogger.Info(String.Format("NetIfPcap: intf={0} Descr={1}", intf, dev.PcapDescription));
                 SoftPlugLogger.Info(String.Format("           intf={0} Name={1}", intf, dev.PcapName));
+                // Config.LanIf names the only device to use; "ALL" keeps every device.
+                if (!"ALL".Equals(SoftPlug.Config.LanIf) && !dev.PcapName.Equals(SoftPlug.Config.LanIf))
+                    continue;
                 if (dev is NetworkDevice)
                 {
                     NetworkDevice nd = (NetworkDevice)dev;
