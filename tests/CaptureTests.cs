@@ -15,7 +15,7 @@ namespace Tests
     {
         // Far end of the test network: a raw socket that prints the frames of one type it gets,
         // or sends the frames given as hex arguments.
-        const string FarEnd =
+        static readonly string FarEnd =
             "import socket,sys,binascii\n" +
             "s=socket.socket(socket.AF_PACKET,socket.SOCK_RAW,socket.htons(3))\n" +
             "s.bind(('" + TestNetwork.There + "',0))\n" +

@@ -12,11 +12,14 @@ namespace Tests
     /// </summary>
     public sealed class TestNetwork : IDisposable
     {
-        public const string Ns = "lorrotest";
-        public const string Here = "lrt0";
-        public const string There = "lrt1";
-        public const string HereIp = "198.51.100.1";
-        public const string ThereIp = "198.51.100.2";
+        // LORROTEST_ID (a digit, default 0) lets test runs of several checkouts share a machine.
+        static readonly string Id = Environment.GetEnvironmentVariable("LORROTEST_ID") ?? "0";
+        public static readonly string Ns = "lorrotest" + Id;
+        public static readonly string Here = "lrt" + Id + "a";
+        public static readonly string There = "lrt" + Id + "b";
+        public static readonly string Net = "198.51." + (100 + int.Parse(Id)) + ".";
+        public static readonly string HereIp = Net + "1";
+        public static readonly string ThereIp = Net + "2";
 
         public TestNetwork()
         {
