@@ -44,6 +44,17 @@ namespace Tests
         }
 
         [Fact]
+        public void AConfigFileThatIsRefusedIsToldAndTheDefaultSegmentsShow()
+        {
+            using (Window w = new Window("<SoftPlug><Global><Interface>" + TestNetwork.Here + "</Interface><Language>Klingon</Language></Global></SoftPlug>"))
+            {
+                Assert.True(w.Form.Visible);
+                Assert.StartsWith(w.Text("Main.Config.Err001"), Message.Last);
+                Assert.Equal(new[] { "Net-Public", "NetAV-Public" }, Texts(w.Tree.Nodes));
+            }
+        }
+
+        [Fact]
         public void AChangeIsSavedAndBackAtTheNextStart()
         {
             string saved;
@@ -58,6 +69,25 @@ namespace Tests
             Assert.Contains("<Name>Portable</Name>", saved);
             using (Window w = new Window(saved))
                 Assert.Equal(new[] { "Borne", "Portable" }, Texts(w.Node("Salon").Nodes));
+        }
+
+        [Fact]
+        public void AMessageFromAWorkerThreadIsShownByTheWindowWithoutBlockingTheWorker()
+        {
+            using (Window w = new Window(Window.Config()))
+            {
+                bool shown = false;
+                Timer probe = new Timer { Interval = 10 };
+                probe.Tick += delegate { shown |= Application.OpenForms.Cast<Form>().Any(f => f.Modal); };
+                probe.Start();
+                System.Threading.Thread worker = new System.Threading.Thread(() => Message.Err("", "Echec", "détail"));
+                worker.Start();
+                Assert.True(worker.Join(2000));
+                Assert.Equal("Echec\ndétail", Message.Last);
+                w.Wait(500);
+                probe.Dispose();
+                Assert.True(shown);
+            }
         }
 
         [Fact]

@@ -132,8 +132,6 @@ namespace LorroTo
             IhmMenuAide.Text = RM.GetString("Menu.Help");
             foreach (ToolStripItem _item in IhmMenuAide.DropDownItems)
                 _item.Text = RM.GetString("Menu.Help.Aide." + _item.Tag);
-            foreach (ToolStripItem _item in IhmTreeMenu.Items)
-                _item.Text = RM.GetString("Menu.Station." + _item.Name.Substring("IhmMenuStation".Length));
             stationForm.SetLabels();
             helpForm.SetLabels();
         }
@@ -159,31 +157,42 @@ namespace LorroTo
             object _courant = IhmTree.SelectedNode == null ? null : IhmTree.SelectedNode.Tag;
             changeTreeEnCours = true;
             IhmTree.BeginUpdate();
-            IhmTree.Nodes.Clear();
-            Segments _segments = SoftPlug.Segments;
-            foreach (Segment _seg in _segments.GetSegmentsSorted())
+            try
             {
-                List<NetPlug> _netPlugs = SoftPlug.NetPlugs.GetNetPlugsBySegment(_seg).FindAll(delegate(NetPlug _np) { return _np.NetPlugToDisplay; });
-                // Les segments d'attente n'apparaissent que s'ils tiennent des NetPlugs
-                if (_netPlugs.Count == 0 && (_seg == _segments.NoSegment || _seg == _segments.NoAVSegment || _seg == _segments.PseudoEmptySegment))
-                    continue;
-                TreeNode _segNode = AjouterNoeud(IhmTree.Nodes, _seg.SegName, _seg);
-                foreach (NetPlug _np in _netPlugs)
+                IhmTree.Nodes.Clear();
+                Segments _segments = SoftPlug.Segments;
+                foreach (Segment _seg in _segments.GetSegmentsSorted())
                 {
-                    TreeNode _npNode = AjouterNoeud(_segNode.Nodes, _np.NetPlugName, _np);
-                    if (_np.NetPlugAvecStations)
-                        AjouterStations(_npNode, _np);
+                    List<NetPlug> _netPlugs = SoftPlug.NetPlugs.GetNetPlugsBySegment(_seg).FindAll(delegate(NetPlug _np) { return _np.NetPlugToDisplay; });
+                    // Les segments d'attente n'apparaissent que s'ils tiennent des NetPlugs
+                    if (_netPlugs.Count == 0 && (_seg == _segments.NoSegment || _seg == _segments.NoAVSegment || _seg == _segments.PseudoEmptySegment))
+                        continue;
+                    TreeNode _segNode = AjouterNoeud(IhmTree.Nodes, _seg.SegName, _seg);
+                    foreach (NetPlug _np in _netPlugs)
+                    {
+                        TreeNode _npNode = AjouterNoeud(_segNode.Nodes, _np.NetPlugName, _np);
+                        if (_np.NetPlugAvecStations)
+                            AjouterStations(_npNode, _np);
+                    }
                 }
+                // Stations du réseau local, vues sans NetPlug
+                NetPlug _locale = SoftPlug.NetPlugs.PseudoNetPlugLocale;
+                if (_locale != null && SoftPlug.Stations.GetStationsByNetPlug(_locale).Count > 0)
+                    AjouterStations(AjouterNoeud(IhmTree.Nodes, RM.GetString("Station.Show.LocalNetwork"), null), _locale);
+                IhmTree.ExpandAll();
+                if (focusApresChangeTree && _courant != null)
+                    IhmTree.SelectedNode = ChercherNoeud(IhmTree.Nodes, _courant);
             }
-            // Stations du réseau local, vues sans NetPlug
-            NetPlug _locale = SoftPlug.NetPlugs.PseudoNetPlugLocale;
-            if (_locale != null && SoftPlug.Stations.GetStationsByNetPlug(_locale).Count > 0)
-                AjouterStations(AjouterNoeud(IhmTree.Nodes, RM.GetString("Station.Show.LocalNetwork"), null), _locale);
-            IhmTree.ExpandAll();
-            if (focusApresChangeTree && _courant != null)
-                IhmTree.SelectedNode = ChercherNoeud(IhmTree.Nodes, _courant);
-            IhmTree.EndUpdate();
-            changeTreeEnCours = false;
+            catch (InvalidOperationException)
+            {
+                // Liste modifiée par un thread de scrutation : l'arbre est refait au prochain tic
+                SoftPlug.TreeModif.Segments = true;
+            }
+            finally
+            {
+                IhmTree.EndUpdate();
+                changeTreeEnCours = false;
+            }
             MajMenuArbre();
         }
 
@@ -302,30 +311,27 @@ namespace LorroTo
                     e.Cancel = false;
         }
 
-        private void ActionStation(Action<Station> _action)
+        /// <summary>
+        /// Fait l'action d'une entrée sur l'élément choisi dans l'arbre, s'il est du type voulu.
+        /// </summary>
+        private void Agir<T>(Action<T> _action) where T : class
         {
-            Station _station = IhmTree.SelectedNode == null ? null : IhmTree.SelectedNode.Tag as Station;
-            if (_station != null)
+            T _objet = IhmTree.SelectedNode == null ? null : IhmTree.SelectedNode.Tag as T;
+            if (_objet != null)
             {
                 helpForm.Hide();
-                _action(_station);
+                _action(_objet);
             }
         }
 
-        private void ActionNetPlug(Action<NetPlug> _action)
-        {
-            NetPlug _netPlug = IhmTree.SelectedNode == null ? null : IhmTree.SelectedNode.Tag as NetPlug;
-            if (_netPlug != null)
-            {
-                helpForm.Hide();
-                _action(_netPlug);
-            }
-        }
-
-        private void AjouterEntree(string _action, Predicate<object> _condition, EventHandler _click)
+        /// <summary>
+        /// Une entrée IhmMenu&lt;panneau&gt;&lt;action&gt;, de texte Menu.&lt;panneau&gt;.&lt;action&gt;.
+        /// </summary>
+        private void AjouterEntree(string _panneau, string _action, Predicate<object> _condition, EventHandler _click)
         {
             ToolStripMenuItem _item = new ToolStripMenuItem();
-            _item.Name = "IhmMenuStation" + _action;
+            _item.Name = "IhmMenu" + _panneau + _action;
+            _item.Text = RM.GetString("Menu." + _panneau + "." + _action);
             _item.Tag = _condition;
             _item.Click += _click;
             IhmTreeMenu.Items.Add(_item);
@@ -402,16 +408,16 @@ namespace LorroTo
             IhmTreeMenu = new ContextMenuStrip();
             IhmTreeMenu.Name = "IhmTreeMenu";
             IhmTreeMenu.Opening += new System.ComponentModel.CancelEventHandler(IhmTreeMenuOpening);
-            AjouterEntree("Renommer", delegate(object _o) { return _o is Station; }, delegate { ActionStation(stationForm.RenommerClick); });
-            AjouterEntree("Modifier", delegate(object _o) { return _o is Station; }, delegate { ActionStation(stationForm.ModifierClick); });
-            AjouterEntree("Couper", delegate(object _o) { return _o is Station; }, delegate { ActionStation(delegate(Station _s) { stationCoupee = _s; }); });
-            AjouterEntree("Coller", delegate(object _o) { return _o is NetPlug && stationCoupee != null; }, delegate { ActionNetPlug(delegate(NetPlug _np) { stationForm.CollerClick(stationCoupee, _np); stationCoupee = null; }); });
-            AjouterEntree("Supprimer", delegate(object _o) { return _o is Station; }, delegate { ActionStation(stationForm.SupprimerClick); });
-            AjouterEntree("Nouvelle", delegate(object _o) { return _o is NetPlug; }, delegate { ActionNetPlug(stationForm.NouvelleStationClick); });
-            AjouterEntree("Tester", delegate(object _o) { return _o is Station; }, delegate { ActionStation(stationForm.TesterClick); });
-            AjouterEntree("Avance", delegate(object _o) { return _o is StationIpVideo || _o is StationIpWifi; }, delegate { ActionStation(stationForm.AvanceClick); });
-            AjouterEntree("Manuel", delegate(object _o) { return _o is StationIp && ((Station)_o).StaHostname != null; }, delegate { ActionStation(stationForm.ManuelClick); });
-            AjouterEntree("VideoVoir", delegate(object _o) { return _o is StationIpVideo && ((Station)_o).StaHostname != null; }, delegate { ActionStation(stationForm.VideoVoirClick); });
+            AjouterEntree("Station", "Renommer", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.RenommerClick); });
+            AjouterEntree("Station", "Modifier", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.ModifierClick); });
+            AjouterEntree("Station", "Couper", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(delegate(Station _s) { stationCoupee = _s; }); });
+            AjouterEntree("Station", "Coller", delegate(object _o) { return _o is NetPlug && stationCoupee != null; }, delegate { Agir<NetPlug>(delegate(NetPlug _np) { stationForm.CollerClick(stationCoupee, _np); stationCoupee = null; }); });
+            AjouterEntree("Station", "Supprimer", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.SupprimerClick); });
+            AjouterEntree("Station", "Nouvelle", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(stationForm.NouvelleStationClick); });
+            AjouterEntree("Station", "Tester", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.TesterClick); });
+            AjouterEntree("Station", "Avance", delegate(object _o) { return _o is StationIpVideo || _o is StationIpWifi; }, delegate { Agir<Station>(stationForm.AvanceClick); });
+            AjouterEntree("Station", "Manuel", delegate(object _o) { return _o is StationIp && ((Station)_o).StaHostname != null; }, delegate { Agir<Station>(stationForm.ManuelClick); });
+            AjouterEntree("Station", "VideoVoir", delegate(object _o) { return _o is StationIpVideo && ((Station)_o).StaHostname != null; }, delegate { Agir<Station>(stationForm.VideoVoirClick); });
 
             // Arbre à gauche
             IhmTree = new TreeView();
