@@ -13,7 +13,9 @@ namespace TeldeRelAV
         StartMac = 0xA00C,
         GetNvmParameters = 0xA010,
         ResetDevice = 0xA01C,
+        WriteModuleData = 0xA020,
         ReadModuleData = 0xA024,
+        CommitModules = 0xA028,
         LinkStatistics = 0xA030,
         NetworkInfo = 0xA038,
         SetEncryptionKey = 0xA050

@@ -1,0 +1,244 @@
+using System;
+using System.Net.NetworkInformation;
+using System.Threading;
+using System.Xml;
+
+using SelroNor;
+using TeldeRelAV;
+
+namespace FirmwareAV
+{
+	 /// <summary>
+	 /// Loads the embedded HomePlug AV firmware (its description and its image) and writes it to
+	 /// an AV adapter with the vendor messages of HomePlugAVPacket.
+	 /// </summary>
+	 public class FirmwareAV
+	 {
+		  #region members
+
+		  public string AdapterTypeStr;
+		  public string FirmwareVersionStr;
+
+		  // filename
+		  private string MACFirmwareFileStr;
+
+		  /// <summary>
+		  /// Receives a string-table key and a progress value (0 to 100) during an upgrade.
+		  /// </summary>
+		  public delegate void delegateFirmwareUpgradeVersIhmShowProgress(string _s, int _p);
+		  static delegateFirmwareUpgradeVersIhmShowProgress dIhmShowProgress = null;
+
+		  #endregion
+
+		  public FirmwareAV()
+		  {
+				#region load file
+				XmlDocument myFirmwareDefs = new XmlDocument();
+				// A null resolver stops the parser loading external resources such as a DTD.
+				myFirmwareDefs.XmlResolver = null;
+
+				try
+				{
+					 System.IO.Stream data = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FirmwareAV.Resources.FirmwareAV.xml");
+					 if (data == null)
+						  throw new System.Exception("FirmwareAV.xml non incorporé aux ressources");
+
+					 myFirmwareDefs.Load(data);
+
+					 XmlElement docRoot = myFirmwareDefs.DocumentElement;
+					 XmlNode adaptType = docRoot.SelectSingleNode("Description/AdapterType");
+					 XmlNode FWversion = docRoot.SelectSingleNode("Description/FirmwareVersion");
+					 XmlNode maf = docRoot.SelectSingleNode("Resources/MACFirmwareImgFile");
+
+					 // Missing elements throw, so a built object always has every field set.
+					 if (adaptType == null || FWversion == null || maf == null)
+						  throw new System.Xml.XmlException("FirmwareAV.xml");
+
+					 AdapterTypeStr = adaptType.InnerText;
+					 FirmwareVersionStr = FWversion.InnerText;
+					 MACFirmwareFileStr = maf.InnerText;
+				}
+				catch (Exception exc)
+				{
+					 SoftPlugLogger.Info("FirmwareAV : ", exc);
+					 throw;
+				}
+
+				SoftPlugLogger.Info("FirmwareAV: version=" + FirmwareVersionStr + " MacFirmware=" + MACFirmwareFileStr);
+				#endregion
+		  }
+
+		  /// <summary>
+		  /// Only one progress callback is kept: a new call replaces the previous delegate.
+		  /// </summary>
+		  public static void AddDelegateIhmShowProgress(delegateFirmwareUpgradeVersIhmShowProgress _d)
+		  {
+				dIhmShowProgress = _d;
+		  }
+
+		  private static void ShowProgress(string _s, int _p)
+		  {
+				if (dIhmShowProgress != null)
+					 dIhmShowProgress(_s, _p);
+		  }
+
+		  /// <summary>
+		  /// Writes the embedded image into the adapter's NVM block by block, commits it, restarts
+		  /// the adapter and waits for it to report the embedded version. Every confirmation is
+		  /// decoded by the reception thread into HomePlugAVPacket. Any failure is logged and thrown.
+		  /// </summary>
+		  public void Upgrader(SoftPlugMib.NetPlug _netPlug)
+		  {
+				PhysicalAddress mac = _netPlug.NetPlugMacAddress;
+				try
+				{
+					 byte[] image = null;
+					 int imageLen = LoadResFile(ref image, MACFirmwareFileStr);
+					 SoftPlugLogger.Info("FirmwareAV.Upgrader NetPlug=" + _netPlug + " imageLen=" + imageLen);
+					 HomePlugAVPacket.upgradeMacAddr = mac;
+
+					 // the image must fit in the adapter's NVM
+					 ShowProgress("NetPlug.Upgrader.AV.Nvm", 0);
+					 HomePlugAVPacket.lastConfirmMMTYPE = 0;
+					 if (!HomePlugAVPacket.SendGetNvmParameters(mac) || !Attendre(HomePlugAV_MMTYPE.GetNvmParameters, 3000))
+						  throw new Exception("GetNvmParameters");
+					 if (HomePlugAVPacket.lastNvmSize < imageLen)
+						  throw new Exception("GetNvmParameters NVM=" + HomePlugAVPacket.lastNvmSize + " < image=" + imageLen);
+
+					 // image, block by block, each one confirmed at its offset
+					 for (int offset = 0; offset < imageLen; offset += HomePlugAVPacket.UpgradeFields.BLOCK_LEN)
+					 {
+						  int len = Math.Min(HomePlugAVPacket.UpgradeFields.BLOCK_LEN, imageLen - offset);
+						  HomePlugAVPacket.lastConfirmMMTYPE = 0;
+						  if (!HomePlugAVPacket.SendWriteModuleData(mac, HomePlugAVPacket.UpgradeFields.MODULE_MAC, image, offset, len)
+								|| !Attendre(HomePlugAV_MMTYPE.WriteModuleData, 3000) || HomePlugAVPacket.lastConfirmOffset != offset)
+								throw new Exception("WriteModuleData offset=" + offset);
+						  ShowProgress("NetPlug.Upgrader.AV.Ecriture", 5 + 80 * (offset + len) / imageLen);
+					 }
+
+					 // commit to the NVM
+					 ShowProgress("NetPlug.Upgrader.AV.Enregistrement", 85);
+					 HomePlugAVPacket.lastConfirmMMTYPE = 0;
+					 if (!HomePlugAVPacket.SendCommitModules(mac, HomePlugAVPacket.UpgradeFields.MODULE_MAC) || !Attendre(HomePlugAV_MMTYPE.CommitModules, 10000))
+						  throw new Exception("CommitModules");
+
+					 // restart, then wait (20 s at most) for the adapter to report the new version
+					 ShowProgress("NetPlug.Upgrader.AV.Redemarrage", 90);
+					 HomePlugAVPacket.lastConfirmMMTYPE = 0;
+					 if (!HomePlugAVPacket.SendResetDevice(mac) || !Attendre(HomePlugAV_MMTYPE.ResetDevice, 3000))
+						  throw new Exception("ResetDevice");
+					 HomePlugAVPacket.lastDeviceVersion = null;
+					 for (int i = 0; i < 20 && CompareVersions(HomePlugAVPacket.lastDeviceVersion) != '='; i++)
+					 {
+						  HomePlugAVPacket.SendGetDeviceVersion(mac);
+						  Thread.Sleep(1000);
+					 }
+					 if (CompareVersions(HomePlugAVPacket.lastDeviceVersion) != '=')
+						  throw new Exception("GetDeviceVersion version=" + HomePlugAVPacket.lastDeviceVersion);
+
+					 ShowProgress("NetPlug.Upgrader.AV.Termine", 100);
+					 SoftPlugLogger.Info("FirmwareAVUpgrader NetPlug=" + _netPlug + " : OK");
+				}
+				catch (Exception exc)
+				{
+					 SoftPlugLogger.Info("FirmwareAVUpgrader NetPlug=" + _netPlug + " : Erreur", exc);
+					 throw;
+				}
+				finally
+				{
+					 HomePlugAVPacket.upgradeMacAddr = null;
+				}
+		  }
+
+		  /// <summary>
+		  /// Waits (_ms at most) for the confirmation of _request; true when it came with status 0.
+		  /// </summary>
+		  private static bool Attendre(HomePlugAV_MMTYPE _request, int _ms)
+		  {
+				for (int wait = 0; wait < _ms; wait += 10)
+				{
+					 if (HomePlugAVPacket.lastConfirmMMTYPE == (int)_request + 1)
+						  return HomePlugAVPacket.lastConfirmStatus == 0;
+					 Thread.Sleep(10);
+				}
+				return false;
+		  }
+
+		  /// <summary>
+		  /// Takes the text after the first '-' and reads four '-'-separated decimal fields:
+		  /// "MAC-1-2-3-4" gives 1, 2, 3, 4.
+		  /// </summary>
+		  int[] ExtractVerNums(string strVer)
+		  {
+				string[] verListe = strVer.Substring(strVer.IndexOf('-') + 1).Split('-');
+
+				if (verListe.Length < 4)
+					 throw new ArgumentException("Unknown version format");
+
+				int[] nums = new int[4];
+				for (int i = 0; i < 4; i++)
+				{
+					 nums[i] = Convert.ToInt32(verListe[i], 10);
+				}
+				return nums;
+		  }
+
+		  /// <summary>
+		  /// Returns '&lt;', '&gt;' or '=' for the adapter version against the embedded firmware
+		  /// version, comparing the four fields after "MAC-" in order, or 'x' for null, another
+		  /// adapter type or a version that cannot be read.
+		  /// </summary>
+		  public char CompareVersions(string VerString)
+		  {
+				try
+				{
+					 if (VerString == null || VerString.IndexOf(AdapterTypeStr) == -1)
+						  return 'x';
+
+					 int[] VerNums = this.ExtractVerNums(VerString.Substring(VerString.IndexOf("MAC-")));
+					 int[] ReqVers = this.ExtractVerNums(FirmwareVersionStr.Substring(FirmwareVersionStr.IndexOf("MAC-")));
+
+					 // Fields are compared in order; the first unequal one decides.
+					 for (int i = 0; i < 4; i++)
+					 {
+						  if (VerNums[i] < ReqVers[i])
+								return '<';
+
+						  if (VerNums[i] > ReqVers[i])
+								return '>';
+					 }
+
+					 return '=';
+				}
+				catch (Exception)
+				{
+					 return 'x';
+				}
+		  }
+
+		  /// <summary>
+		  /// Reads a named embedded resource into a new buffer and returns the number of bytes
+		  /// read.
+		  /// </summary>
+		  private int LoadResFile(ref byte[] FileBuffer, string ResName)
+		  {
+				int iLoaded = 0;
+
+				try
+				{
+					 System.IO.Stream myStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FirmwareAV.Resources." + ResName);
+					 if (myStream == null)
+						  throw new System.ArgumentException("Unknown Resource");
+
+					 FileBuffer = new byte[(int)myStream.Length];
+					 iLoaded = myStream.Read(FileBuffer, 0, (int)myStream.Length);
+				}
+				catch (Exception exc)
+				{
+					 throw new System.Exception("FirmwareAV.LoadResFile( " + ResName + ") : " + exc.Message, exc);
+				}
+
+				return iLoaded;
+		  }
+	 }
+}
