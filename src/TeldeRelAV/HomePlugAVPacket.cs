@@ -362,6 +362,7 @@ namespace TeldeRelAV
         {
             byte[] req = new byte[ReadModuleDataFields.REQ_LEN];
             req[ReadModuleDataFields.REQ_MODULEID_POS] = ReadModuleDataFields.MODULE_PIB;
+            // length and offset are little-endian and below 256: only their first byte is set
             req[ReadModuleDataFields.REQ_LENGTH_POS] = HomePlugAVFields.NMK_SIZE;
             req[ReadModuleDataFields.REQ_OFFSET_POS] = (byte)ReadModuleDataFields.PIB_NMK_OFFSET;
             return SendMME(_macAddr, HomePlugAV_MMTYPE.ReadModuleData, req, req.Length);
