@@ -47,8 +47,10 @@ namespace Tests
 
         public void Dispose()
         {
+            // The capture read may wait until a frame comes: one more answer ends the thread.
             stop = true;
-            reception.Join();
+            HomePlugAVPacket.SendGetDeviceVersion(HomePlugAVFields.MAC_BROADCAST);
+            reception.Join(3000);
             sim.Kill();
             sim.WaitForExit();
         }
