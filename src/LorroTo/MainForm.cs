@@ -46,6 +46,10 @@ namespace LorroTo
 
         private StationForm stationForm;
         private HelpForm helpForm;
+        /// <summary>
+        /// Firmware AV embarqué, pour comparer les versions et mettre à jour les NetPlugs AV.
+        /// </summary>
+        public FirmwareAV.FirmwareAV FirmwareAV;
 
         // Sujets du menu Aide (textes Menu.Help.Aide.<sujet> et Help.Aide.<sujet>)
         private static readonly string[] aides = { "General", "Segments", "NetPlugs", "Stations" };
@@ -104,6 +108,8 @@ namespace LorroTo
                 SoftPlugLogger.Info("InitNetIf", _ex);
                 Message.Err("", RM.GetString("Main.NetIf.Err001"), _ex.Message);
             }
+
+            FirmwareAV = new global::FirmwareAV.FirmwareAV();
 
             // Threads de scrutation
             StartScrut(new ThreadStart(ScrutIp2Host.ScrutIp2HostThread), "ScrutIp2Host");
