@@ -34,7 +34,7 @@ namespace TeldeRel
     public enum HomePlugMID
     {
         LoaderGetDeviceVersion = 1,
-        LoaderStartFirware = 2,
+        LoaderStartFirmware = 2,
         LoaderWriteMemory = 4,
         LoaderReadMemory = 9,
         GetDeviceDescription = 16,
@@ -47,7 +47,7 @@ namespace TeldeRel
         GetLocalBridgeTable = 39,
         GetRemoteBridgeTable = 66,
         ReadMemory = 101,
-        ResetToSecondaryLoader = 103,
+        LoaderResetToSecondaryLoader = 103,
         LoaderReset = 127,
         LoaderGetModuleData = 128,
         LoaderSetModuleData = 129,

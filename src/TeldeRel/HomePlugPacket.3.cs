@@ -180,7 +180,7 @@ namespace TeldeRel {
             pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
             // The MID byte is the request-direction value plus 16.
             pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] += 16;
-            mmeLen += HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN;
+            mmeLen += (byte)(HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN);
 
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
@@ -878,7 +878,7 @@ namespace TeldeRel {
 
             // MELEN counts only the OUI and MID, but pktLen below also adds the length field and
             // the service data.
-            mmeLen += HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN;
+            mmeLen += (byte)(HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN);
 
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;

@@ -6,8 +6,6 @@ using SoftPlugMib;
 
 using SelroNor;
 
-using SoftPlugPcapWin32;
-
 
 namespace TeldeRel
 {

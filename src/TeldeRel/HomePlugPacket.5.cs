@@ -606,5 +606,161 @@ namespace TeldeRel
             }
             return true;
         }
+
+        /// <summary>
+        /// Même trame qu'une seule entrée de SetNetworkEncryption14M : le DEK propre de la root,
+        /// remis en place après l'envoi de la clé à une distante. Sans DEK connu, rien à remettre.
+        /// </summary>
+        static bool SendRestoreLocalDek14M(NetPlug _rootNetPlug)
+        {
+            if (_rootNetPlug.NetPlugDEK == null)
+                return false;
+            byte[] buff = new byte[64];
+            int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetNetworkEncryption14MFields.REQ_MELEN1;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_EKS_POS] = SetNetworkEncryption14MFields.REQ_EKS_DEK;
+            Array.Copy(_rootNetPlug.NetPlugDEK.Keyx, 0, buff, offsetVSByte + SetNetworkEncryption14MFields.REQ_NEK_POS, SetNetworkEncryption14MFields.REQ_NEK_LEN);
+            try
+            {
+                NetIf.NetIfSendPacket(_rootNetPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetNetworkEncryption14MFields.REQ_1MME_LEN);
+            }
+            catch (Exception ex)
+            {
+                SoftPlugLogger.Info("SendRestoreLocalDek14M :" + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// La seconde entrée de SetNetworkEncryption14M envoyée seule : la root émet de nouveau
+        /// avec la NEK, sans sauvegarde.
+        /// </summary>
+        static bool SendSetTransmitCharacteristics14M(NetPlug _rootNetPlug)
+        {
+            byte[] buff = new byte[64];
+            int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetTransmitCharacteristics;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetNetworkEncryption14MFields.REQ_MELEN2;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ2_SET0_POS] = SetNetworkEncryption14MFields.REQ_SET0;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ2_SET1_POS] = SetNetworkEncryption14MFields.REQ_SET1_NOSAVE;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ2_TEKS_POS] = SetNetworkEncryption14MFields.REQ_TXEKS_NEK;
+            try
+            {
+                NetIf.NetIfSendPacket(_rootNetPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetNetworkEncryption14MFields.REQ2_1MME_LEN);
+            }
+            catch (Exception ex)
+            {
+                SoftPlugLogger.Info("SendSetTransmitCharacteristics14M :" + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// NEK du segment vers une 85M locale : une entrée SetNetworkEncryptionKey (EKS NEK + clé).
+        /// </summary>
+        static bool SendSetLocalNetworkEncryptionKey85M(NetPlug _netPlug)
+        {
+            byte[] buff = new byte[64];
+            int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetLocalNetworkEncryption85MFields.REQ_MELEN;
+            buff[offsetVSByte + SetLocalNetworkEncryption85MFields.REQ_EKS_POS] = SetLocalNetworkEncryption85MFields.REQ_EKS_NEK;
+            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + SetLocalNetworkEncryption85MFields.REQ_NEK_POS, SetLocalNetworkEncryption85MFields.REQ_NEK_LEN);
+            try
+            {
+                NetIf.NetIfSendPacket(_netPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetLocalNetworkEncryption85MFields.REQ_MME_LEN);
+            }
+            catch (Exception ex)
+            {
+                SoftPlugLogger.Info("SendSetLocalNetworkEncryptionKey85M :" + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// NEK du segment vers une 85M distante : une entrée (MID, EKS DEK, DEK de la distante)
+        /// suivie de la trame SetNetworkEncryptionKey (EKS NEK + clé) que la root lui transmet
+        /// chiffrée par ce DEK.
+        /// </summary>
+        static bool SendSetRemoteNetworkEncryptionKey85M(NetPlug _netPlug)
+        {
+            byte[] buff = new byte[64];
+            int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetRemoteNetworkEncryption85MFields.REQ1_MELEN;
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ1_MID_POS] = SetRemoteNetworkEncryption85MFields.REQ1_MID;
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ1_EKS_POS] = SetRemoteNetworkEncryption85MFields.REQ1_EKS_DEK;
+            Array.Copy(_netPlug.NetPlugDEK.Keyx, 0, buff, offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ1_DEK_POS, SetRemoteNetworkEncryption85MFields.REQ1_DEK_LEN);
+            Array.Copy(HomePlugFields.HOMEPLUG_MTYPE, 0, buff, offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_MTYPE_POS, SetRemoteNetworkEncryption85MFields.REQ2_MTYPE_LEN);
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_MCTRL_POS] = 0x01;
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_MELEN_POS] = SetRemoteNetworkEncryption85MFields.REQ2_MELEN;
+            buff[offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_EKS_POS] = SetRemoteNetworkEncryption85MFields.REQ2_EKS_NEK;
+            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + SetRemoteNetworkEncryption85MFields.REQ2_NEK_POS, SetRemoteNetworkEncryption85MFields.REQ2_NEK_LEN);
+            try
+            {
+                NetIf.NetIfSendPacket(_netPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetRemoteNetworkEncryption85MFields.REQ_MME_LEN);
+            }
+            catch (Exception ex)
+            {
+                SoftPlugLogger.Info("SendSetRemoteNetworkEncryptionKey85M :" + ex.Message);
+                return false;
+            }
+            return true;
+        }
+
+        /// <summary>
+        /// Pousse la NEK du segment de la NetPlug : la root la reçoit directement, une distante
+        /// par la root du segment avec son DEK. false quand rien n'a pu être envoyé (pas de NEK,
+        /// distante sans DEK ou sans root).
+        /// </summary>
+        public static bool SetNetworkEncryptionKey(NetPlug _netPlug)
+        {
+            Segment seg = _netPlug.NetPlugSegment;
+            if (seg == null || seg.SegType != SegmentType.HomePlug14M85M || seg.SegNEK == null)
+                return false;
+            if (_netPlug.NetPlugIsRoot)
+            {
+                if (_netPlug.NetPlugProtocol == HomePlugProtocol.HomePlug85M)
+                    return SendSetLocalNetworkEncryptionKey85M(_netPlug);
+                return SendSetLocalNetworkEncryptionKey14M(_netPlug);
+            }
+            NetPlug root = seg.SegRoot;
+            if (_netPlug.NetPlugDEK == null || root == null)
+                return false;
+            if (_netPlug.NetPlugProtocol == HomePlugProtocol.HomePlug85M)
+                return SendSetRemoteNetworkEncryptionKey85M(_netPlug);
+            return SendSetRemoteNetworkEncryptionKey14M(_netPlug, root);
+        }
+
+        /// <summary>
+        /// Pousse la NEK du segment à toutes ses NetPlugs configurées : les distantes d'abord, la
+        /// root en dernier pour qu'elle les joigne encore. false si l'une n'a pas pu la recevoir.
+        /// </summary>
+        public static bool ActiverSegment(Segment _segment)
+        {
+            bool ret = true;
+            NetPlug root = null;
+            foreach (NetPlug np in SoftPlug.NetPlugs.GetNetPlugsBySegment(_segment))
+            {
+                if (np.NetPlugCfgSegment != _segment)
+                    continue;
+                if (np.NetPlugIsRoot)
+                    root = np;
+                else if (!SetNetworkEncryptionKey(np))
+                    ret = false;
+            }
+            if (root != null && !SetNetworkEncryptionKey(root))
+                ret = false;
+            return ret;
+        }
     }
 }
