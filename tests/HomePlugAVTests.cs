@@ -7,6 +7,7 @@ using System.Net.NetworkInformation;
 using System.Threading;
 using SoftPlugMib;
 using SoftPlugNetIf;
+using System.Xml;
 using Tamir.IPLib.Packets;
 using TeldeRelAV;
 using Xunit;
@@ -22,68 +23,34 @@ namespace Tests
     {
         internal const string LocalMac = "00B052AA0001", RemoteMac = "00B052AA0002";
         static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
-        readonly Process sim;
-        readonly List<string> simLog = new List<string>();
-        readonly Thread reception;
-        volatile bool stop;
+        readonly PlugSimRunner sim;
+        readonly ProgramRun run;
 
         public HomePlugAVTests()
         {
-            Mib.Reset();
-            SoftPlug.Segments.InitNoSegment();
-            SoftPlug.Segments.InitDefaultSegment(null, null);
-            SoftPlug.NetPlugs.InitLocalPseudoNetPlug();
-            SoftPlug.Config.LanIf = TestNetwork.Here;
-            NetIf.InitNetIf();
-
-            sim = TestNetwork.StartThere("mono", Root + "/stubs/PlugSim/bin/Debug/net48/PlugSim.exe " + Root + "/tests/HomePlugAV.xml " + TestNetwork.There);
-            sim.OutputDataReceived += (s, e) => { lock (simLog) simLog.Add(e.Data); };
-            sim.BeginOutputReadLine();
-            Assert.True(Until(() => SimLog().Any(l => l.StartsWith("ready")), 20));
-
-            reception = new Thread(Reception) { IsBackground = true };
-            reception.Start();
+            XmlDocument settings = new XmlDocument();
+            settings.Load(Root + "/tests/HomePlugAV.xml");
+            sim = new PlugSimRunner(settings.DocumentElement.InnerXml);
+            run = new ProgramRun();
         }
 
         public void Dispose()
         {
-            // The capture read may wait until a frame comes: one more answer ends the thread.
-            stop = true;
-            HomePlugAVPacket.SendGetDeviceVersion(HomePlugAVFields.MAC_BROADCAST);
-            reception.Join(3000);
-            sim.Kill();
-            sim.WaitForExit();
-        }
-
-        /// <summary>
-        /// TEST HELPER, stands in for the reception thread (ScrutRecvIp, issue 4) until it lands:
-        /// hands every 0x88E1 frame to the AV decoder as that thread will. At merge, switch these
-        /// tests to the real thread.
-        /// </summary>
-        void Reception()
-        {
-            while (!stop)
-            {
-                NetPacket p = NetIf.NetIfGetNextPacket();
-                if (p != null && p.EthernetProtocol == HomePlugAVFields.HOMEPLUGAV_MTYPE_INT)
-                    new HomePlugAVPacket(p.LowLevelPacket).DecodePacket();
-            }
+            run.Dispose();
+            sim.Dispose();
         }
 
         List<string> SimLog()
         {
-            lock (simLog)
-                return simLog.ToList();
+            return sim.Lines;
         }
 
         /// <summary>Polls _cond every 200 ms (the MIB changes under the reception thread).</summary>
-        static bool Until(Func<bool> _cond, int _seconds, Action _each = null)
+        static bool Until(Func<bool> _cond, int _seconds)
         {
             Stopwatch sw = Stopwatch.StartNew();
             while (sw.Elapsed.TotalSeconds < _seconds)
             {
-                if (_each != null)
-                    _each();
                 Thread.Sleep(200);
                 try
                 {
@@ -107,12 +74,12 @@ namespace Tests
             return SoftPlug.Stations.GetStationByMacAddr(PhysicalAddress.Parse(_mac).GetAddressBytes());
         }
 
-        /// <summary>Discovery rounds until both adapters are in a segment from the local NMK.</summary>
+        /// <summary>The program's discovery until both adapters are in a segment from the local NMK.</summary>
         static void Discover()
         {
             Assert.True(Until(() => Plug(LocalMac) != null && Plug(LocalMac).NekLue && Plug(RemoteMac) != null
                                     && Plug(RemoteMac).NetPlugIsSegment == Plug(LocalMac).NetPlugIsSegment && Plug(RemoteMac).NetPlugRateRx > 0,
-                              10, () => HomePlugAVPacket.SendDiscoveryRequests()));
+                              10));
         }
 
         /// <summary>A configured AV segment holding both adapters, the remote one with its DAK.</summary>
@@ -134,7 +101,7 @@ namespace Tests
         public void DiscoveryFindsBothAdaptersInTheSegmentOfTheirNmk()
         {
             Assert.True(Until(() => Sta("0016D30A0022") != null && Sta("0016D30A0011") != null && Plug(RemoteMac) != null && Plug(RemoteMac).NetPlugRateRx > 0,
-                              10, () => HomePlugAVPacket.SendDiscoveryRequests()));
+                              10));
             Discover();
             NetPlug local = Plug(LocalMac), remote = Plug(RemoteMac);
 
@@ -183,7 +150,7 @@ namespace Tests
 
             // both now report the new key: they are found again in the configured segment
             Assert.True(Until(() => Plug(LocalMac).NetPlugIsSegment == bureau && Plug(RemoteMac).NetPlugIsSegment == bureau,
-                              10, () => HomePlugAVPacket.SendDiscoveryRequests()));
+                              10));
         }
 
         [Fact]

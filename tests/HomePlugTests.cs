@@ -183,10 +183,8 @@ namespace Tests
             try
             {
                 using (new PlugSimRunner(Local85 + Remote85))
-                using (ProgramRun run = new ProgramRun())
+                using (new ProgramRun())
                 {
-                    run.Start(ScrutIp2Host.ScrutIp2HostThread);
-                    ScrutIp2Host.Locked = false;
                     Assert.True(Until(() => Sta("0016D3000021").StaHostname != null, 15000));
                     Assert.Equal(IPAddress.Parse(TestNetwork.Net + 21), Sta("0016D3000021").StaIpAddrDyn);
                     Assert.Equal("lorrotest-station-21", Sta("0016D3000021").StaHostname);

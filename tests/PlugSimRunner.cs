@@ -6,6 +6,7 @@ using System.Threading;
 using SoftPlugMib;
 using SoftPlugNetIf;
 using SoftPlugScrut;
+using LorroTo;
 
 namespace Tests
 {
@@ -96,13 +97,11 @@ namespace Tests
 
     /// <summary>
     /// The program's inventory and its reception and discovery threads as the window starts
-    /// them, on the tests' network; stopped (aborted) at the end so that no later test shares
-    /// the capture.
+    /// them, on the tests' network. The threads live as long as the test process, as they live
+    /// as long as the program; at the end they are locked and left without interface.
     /// </summary>
     public sealed class ProgramRun : IDisposable
     {
-        readonly List<Thread> threads = new List<Thread>();
-
         public ProgramRun()
         {
             Mib.Reset();
@@ -111,18 +110,7 @@ namespace Tests
             SoftPlug.NetPlugs.InitLocalPseudoNetPlug();
             SoftPlug.Config.LanIf = TestNetwork.Here;
             NetIf.InitNetIf();
-            Start(ScrutSend.ScrutSendThread);
-            Start(ScrutRecvIp.ScrutRecvIpThread);
-            ScrutSend.Locked = false;
-            ScrutRecvIp.Locked = false;
-        }
-
-        public void Start(ThreadStart _loop)
-        {
-            Thread t = new Thread(_loop);
-            t.IsBackground = true;
-            t.Start();
-            threads.Add(t);
+            MainForm.StartScruts();
         }
 
         public static NetPlug Plug(string _mac)
@@ -137,11 +125,15 @@ namespace Tests
 
         public void Dispose()
         {
+            Quiet();
+        }
+
+        /// <summary>Locks the program's threads and leaves them without interface.</summary>
+        public static void Quiet()
+        {
             ScrutSend.Locked = true;
             ScrutRecvIp.Locked = true;
             ScrutIp2Host.Locked = true;
-            // the reception is left without interface before the abort: under Mono an abort that
-            // comes during a capture call, once the thread has caught an exception, can be lost
             SoftPlug.Config.LanIf = "-";
             try
             {
@@ -149,13 +141,6 @@ namespace Tests
             }
             catch
             {
-            }
-            Thread.Sleep(1000);
-            foreach (Thread t in threads)
-            {
-                t.Abort();
-                if (!t.Join(5000))
-                    throw new Exception("thread not stopped");
             }
         }
     }

@@ -125,6 +125,7 @@ namespace Tests
         {
             Form.Close();
             Form.Dispose();
+            ProgramRun.Quiet();
             answer.Dispose();
             Environment.CurrentDirectory = cwd;
             Directory.Delete(Dir, true);

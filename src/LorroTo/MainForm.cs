@@ -59,6 +59,8 @@ namespace LorroTo
         private string presenceAffichee = "";
         // Vrai pendant la reconstruction de l'arbre : la sélection ne change pas de panneau
         private bool changeTreeEnCours = false;
+        // Vrai dès que les threads de scrutation sont lancés
+        private static bool scrutsLances = false;
         #endregion
 
         #region Main
@@ -112,12 +114,29 @@ namespace LorroTo
             FirmwareAV = new global::FirmwareAV.FirmwareAV();
 
             // Threads de scrutation
-            StartScrut(new ThreadStart(ScrutIp2Host.ScrutIp2HostThread), "ScrutIp2Host");
-            ScrutIp2Host.Locked = false;
+            StartScruts();
 
             SoftPlug.TreeModif.Segments = true;
             IhmChangeTree();
             IhmTimer.Start();
+        }
+
+        /// <summary>
+        /// Lance les threads de scrutation, une seule fois : ils vivent autant que le programme.
+        /// Puis les déverrouille.
+        /// </summary>
+        public static void StartScruts()
+        {
+            if (!scrutsLances)
+            {
+                scrutsLances = true;
+                StartScrut(new ThreadStart(ScrutIp2Host.ScrutIp2HostThread), "ScrutIp2Host");
+                StartScrut(new ThreadStart(ScrutRecvIp.ScrutRecvIpThread), "ScrutRecvIp");
+                StartScrut(new ThreadStart(ScrutSend.ScrutSendThread), "ScrutSend");
+            }
+            ScrutIp2Host.Locked = false;
+            ScrutRecvIp.Locked = false;
+            ScrutSend.Locked = false;
         }
 
         private static void StartScrut(ThreadStart _thread, string _nom)

@@ -5,6 +5,7 @@ using SelroNor;
 using SoftPlugMib;
 using SoftPlugNetIf;
 using TeldeRel;
+using TeldeRelAV;
 
 namespace SoftPlugScrut
 {
@@ -44,10 +45,9 @@ namespace SoftPlugScrut
                     {
                         new HomePlugPacket(packet.LowLevelPacket).DecodePacket();
                     }
-                    else if (packet.EthernetProtocol == 0x88E1)
+                    else if (packet.EthernetProtocol == HomePlugAVFields.HOMEPLUGAV_MTYPE_INT)
                     {
-                        // HomePlug AV : ici le décodage AV,
-                        // new TeldeRelAV.HomePlugAVPacket(packet.LowLevelPacket).DecodePacket();
+                        new HomePlugAVPacket(packet.LowLevelPacket).DecodePacket();
                     }
                     else if (packet.EthernetProtocol == 0x0806 && Locked == false)
                     {

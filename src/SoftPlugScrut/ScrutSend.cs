@@ -4,6 +4,7 @@ using System.Threading;
 using SelroNor;
 using SoftPlugMib;
 using TeldeRel;
+using TeldeRelAV;
 
 namespace SoftPlugScrut
 {
@@ -88,7 +89,8 @@ namespace SoftPlugScrut
                 }
             }
 
-            // HomePlug AV : ici les requêtes de découverte AV (TeldeRelAV.HomePlugAVPacket)
+            // HomePlug AV : version, réseau, NMK de la locale et ponts de chaque NetPlug AV
+            HomePlugAVPacket.SendDiscoveryRequests();
         }
     }
 }
