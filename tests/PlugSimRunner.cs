@@ -96,8 +96,7 @@ namespace Tests
 
     /// <summary>
     /// The program's inventory and its reception and discovery threads as the window starts
-    /// them, on the tests' network; stopped (aborted) at the end so that no later test shares
-    /// the capture.
+    /// them, on the tests' network; stopped at the end so that no later test shares the capture.
     /// </summary>
     public sealed class ProgramRun : IDisposable
     {
@@ -140,22 +139,31 @@ namespace Tests
             ScrutSend.Locked = true;
             ScrutRecvIp.Locked = true;
             ScrutIp2Host.Locked = true;
-            // the reception is left without interface before the abort: under Mono an abort that
-            // comes during a capture call, once the thread has caught an exception, can be lost
+            // without interface the reception thread ends; the others, locked, are aborted in
+            // their sleep (under Mono an abort that comes during a capture call can be lost);
+            // InitNetIf may also fail early while other interfaces of the machine come and go
             SoftPlug.Config.LanIf = "-";
-            try
+            for (int i = 0; i < 5 && NetIf.UsedDeviceCount > 0; i++)
             {
-                NetIf.InitNetIf();
+                try
+                {
+                    NetIf.InitNetIf();
+                }
+                catch
+                {
+                }
             }
-            catch
-            {
-            }
-            Thread.Sleep(1000);
+            Thread.Sleep(600);
+            // a capture read can wait for a frame: one ARP frame from the far end ends it
+            if (!threads[1].Join(1000))
+                TestNetwork.Sh("ip netns exec " + TestNetwork.Ns + " python3 -c \"import socket;s=socket.socket(17,3);s.bind(('" +
+                               TestNetwork.There + "',0));s.send(bytes.fromhex('ff'*6+'02'*6+'0806'+'00'*46))\"");
             foreach (Thread t in threads)
             {
-                t.Abort();
+                if (t != threads[1])
+                    t.Abort();
                 if (!t.Join(5000))
-                    throw new Exception("thread not stopped");
+                    throw new Exception("thread not stopped: " + threads.IndexOf(t));
             }
         }
     }

@@ -28,11 +28,14 @@ namespace SoftPlugScrut
                 try
                 {
                     packet = NetIf.NetIfGetNextPacket();
+                    // Plus aucune interface de capture : plus rien à recevoir
+                    if (packet == null && NetIf.UsedDeviceCount == 0)
+                        break;
                 }
                 catch
                 {
                 }
-                // Rien de reçu (ou pas d'interface ouverte) : on ne boucle pas à vide
+                // Rien de reçu (ou interface pas encore ouverte) : on ne boucle pas à vide
                 if (packet == null)
                 {
                     Thread.Sleep(10);

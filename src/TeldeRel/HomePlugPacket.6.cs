@@ -199,6 +199,105 @@ namespace TeldeRel
         }
 
         /// <summary>
+        /// Mise à jour du firmware d'une NetPlug 85M locale par son chargeur : redémarrage sur le
+        /// chargeur secondaire, version du chargeur (sa réponse fixe upgradeMacAddr), lecture de
+        /// l'identité MAC en NVM, écriture du chargeur et de ses en-têtes en NVM, puis des modules
+        /// MAC. Rend l'erreur de l'étape en échec ; la progression va au delegate de l'IHM.
+        /// </summary>
+        public static UpgradeError UpgradeFirmware(NetPlug _netPlug, byte[] _SFLD, int _SFLDLen, byte[] _MACImg, int _MACImgLen, byte[] _config, int _configLen, bool _mustBuildHeaders)
+        {
+            if (netPlugUpgraded != null)
+                return UpgradeError.UpgradeEnCours;
+            netPlugUpgraded = _netPlug;
+            netPlugUpgradeStart = DateTime.Now;
+            upgradeMacAddr = null;
+            try
+            {
+                UpgradeError err = UpgradeFirmwareEtapes(_netPlug, _SFLD, _SFLDLen, _MACImg, _MACImgLen, _config, _configLen, _mustBuildHeaders);
+                SoftPlugLogger.Info("UpgradeFirmware netPlug=" + _netPlug + " : " + err);
+                return err;
+            }
+            catch (Exception e)
+            {
+                SoftPlugLogger.Info("UpgradeFirmware netPlug=" + _netPlug, e);
+                return UpgradeError.Unknown;
+            }
+            finally
+            {
+                netPlugUpgraded = null;
+                upgradeMacAddr = null;
+            }
+        }
+
+        private static UpgradeError UpgradeFirmwareEtapes(NetPlug _netPlug, byte[] _SFLD, int _SFLDLen, byte[] _MACImg, int _MACImgLen, byte[] _config, int _configLen, bool _mustBuildHeaders)
+        {
+            ShowProgress("NetPlug.Upgrader.Progress.Chargeur", 0);
+            if (!SendResetSecondaryLoader(_netPlug.NetPlugMacAddress))
+                return UpgradeError.SendResetSecondaryLoader;
+            Thread.Sleep(1000);
+
+            // Le chargeur répond sur l'adresse de gestion locale ou sur celle de la NetPlug
+            ShowProgress("NetPlug.Upgrader.Progress.Version", 10);
+            lastDeviceVersionLength = 0;
+            for (uint attempt = 0; attempt < 3 && lastDeviceVersionLength == 0; attempt++)
+            {
+                if (!SendLoaderGetDeviceVersion(HomePlugFields.MAC_LOCAL_MANAGEMENT) || !SendLoaderGetDeviceVersion(_netPlug.NetPlugMacAddress))
+                    return UpgradeError.SendLoaderGetDeviceVersion;
+                for (uint wait = 0; wait < 10 && lastDeviceVersionLength == 0; wait++)
+                    Thread.Sleep(100);
+            }
+            if (lastDeviceVersionLength == 0 || upgradeMacAddr == null)
+                return UpgradeError.SendLoaderGetDeviceVersionResult;
+
+            // Identité MAC (adresse, DEK et NEK par défaut) à réécrire avec le nouveau firmware
+            ShowProgress("NetPlug.Upgrader.Progress.Identite", 20);
+            lastReadNvmDataLen = 0;
+            if (!SendReadNvmData(upgradeMacAddr, FlashMap.NVMMAP_MACIDENTITY, MACIdentity.LEN))
+                return UpgradeError.SendReadNvmData;
+            for (uint wait = 0; wait < 30 && lastReadNvmDataLen == 0; wait++)
+                Thread.Sleep(100);
+            if (lastReadNvmAddr != FlashMap.NVMMAP_MACIDENTITY || lastReadNvmDataLen < MACIdentity.LEN)
+                return UpgradeError.SendReadNvmDataResult;
+            byte[] macIdentity = new byte[MACIdentity.LEN];
+            Array.Copy(lastReadNvmData, macIdentity, MACIdentity.LEN);
+            // CRC : complément du XOR des mots de 32 bits (poids faible d'abord) qui le précèdent
+            uint crc = 0;
+            for (uint pos = 0; pos < MACIdentity.CRC_POS; pos += 4)
+                crc ^= HexEncoding.GetIntFromByte4LSB(macIdentity, pos);
+            if (~crc != HexEncoding.GetIntFromByte4LSB(macIdentity, MACIdentity.CRC_POS))
+                return UpgradeError.ChecksumError;
+
+            // Les en-têtes BootROM et NVRAM sont lus dans l'image du chargeur : les construire
+            // n'est pas prévu
+            if (_mustBuildHeaders)
+                return UpgradeError.NotSupported;
+
+            ShowProgress("NetPlug.Upgrader.Progress.Nvm", 30);
+            byte[] BRhdr = new byte[BootROMHdr.LEN];
+            Array.Copy(_SFLD, BRhdr, BootROMHdr.LEN);
+            byte[] NVRhdr = new byte[NVRAMHdr.LEN];
+            Array.Copy(_SFLD, HexEncoding.GetIntFromByte4LSB(BRhdr, BootROMHdr.NVRAMHdlrAddr_POS), NVRhdr, 0, NVRAMHdr.LEN);
+            uint loaderPos = HexEncoding.GetIntFromByte4LSB(BRhdr, BootROMHdr.SoftLoaderEP_POS);
+            uint loaderLen = HexEncoding.GetIntFromByte4LSB(BRhdr, BootROMHdr.SoftLoaderSize_POS);
+            if (!WriteAndBootInNVM(_netPlug, BRhdr, NVRhdr, _SFLD, loaderPos, loaderLen, macIdentity))
+                return UpgradeError.WriteAndBootInNVM;
+
+            ShowProgress("NetPlug.Upgrader.Progress.Modules", 60);
+            if (!WriteMACModulesInNVM(_netPlug, _MACImg, (uint)_MACImgLen, _config, (uint)_configLen, macIdentity))
+                return UpgradeError.WriteMACModulesInNVM;
+
+            ShowProgress("NetPlug.Upgrader.Progress.Fin", 100);
+            return UpgradeError.OK;
+        }
+
+        private static void ShowProgress(string _key, int _pourcent)
+        {
+            SoftPlugLogger.Info("UpgradeFirmware " + _key + " " + _pourcent + "%");
+            if (dIhmShowProgress != null)
+                dIhmShowProgress(_key, _pourcent);
+        }
+
+        /// <summary>
         /// Only one progress callback is kept. A new call replaces the previous delegate, and
         /// passing null clears it.
         /// </summary>
