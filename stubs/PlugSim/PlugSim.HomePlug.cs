@@ -19,10 +19,16 @@ using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
 using System.Text;
+using static PlugSim.PlugSim;
 
 namespace PlugSim
 {
     public partial class Adapter
+    {
+        public HomePlugState Hp = new HomePlugState();
+    }
+
+    public class HomePlugState
     {
         public byte[] DekSlot;      // local: the DEK the host loaded to reach a remote
         public bool TxDek;          // local: sends to remotes under DekSlot instead of the NEK
@@ -34,6 +40,15 @@ namespace PlugSim
 
     public static partial class PlugSim
     {
+        static partial void HomePlug(byte[] _frame)
+        {
+            HomePlugAdapters.Receive(_frame);
+        }
+    }
+
+    /// <summary>The 14M and 85M adapters' answers (see the top of this file).</summary>
+    static class HomePlugAdapters
+    {
         static readonly PhysicalAddress Broadcast = PhysicalAddress.Parse("FFFFFFFFFFFF");
         static readonly PhysicalAddress LocalManagement = PhysicalAddress.Parse("000487FE1100");
         static readonly PhysicalAddress DefaultStation = PhysicalAddress.Parse("000487FE1101");
@@ -43,7 +58,7 @@ namespace PlugSim
         /// <summary>Sources of the frames heard on the local side: the local adapters bridge them.</summary>
         static readonly List<PhysicalAddress> Hosts = new List<PhysicalAddress>();
 
-        static partial void HomePlug(byte[] _frame)
+        public static void Receive(byte[] _frame)
         {
             // a frame shorter than Ethernet's 60 bytes reads as if padded with zeros
             byte[] _f = new byte[Math.Max(60, _frame.Length)];
@@ -53,12 +68,12 @@ namespace PlugSim
             if (!Hosts.Contains(host))
                 Hosts.Add(host);
             bool key = _f[15] == 4 || _f[15] == 31 || (_f[15] == 18 && _f[17] == 1);
-            foreach (Adapter a in Adapters.ToArray())
+            foreach (Adapter a in Adapters.FindAll(x => x.Kind != "AV"))
             {
-                bool to = a.Mac.Equals(dst) || (a.Loader && dst.Equals(DefaultStation)) || (a.Local && dst.Equals(LocalManagement));
+                bool to = a.Mac.Equals(dst) || (a.Hp.Loader && dst.Equals(DefaultStation)) || (a.Local && dst.Equals(LocalManagement));
                 if (!to && !dst.Equals(Broadcast))
                     continue;
-                if (a.Loader)
+                if (a.Hp.Loader)
                 {
                     if (_f[15] == 16)
                         Loader(a, host, _f);
@@ -75,13 +90,13 @@ namespace PlugSim
 
         static bool Heard(Adapter _a)
         {
-            return _a.Local || Adapters.Exists(l => l.Local && !l.Loader && Same(l.Nek, _a.Nek));
+            return _a.Local || Adapters.Exists(l => l.Local && !l.Hp.Loader && Same(l.Nek, _a.Nek));
         }
 
         /// <summary>The remote adapters in a local adapter's network.</summary>
         static List<Adapter> Remotes(Adapter _local)
         {
-            return Adapters.FindAll(r => !r.Local && Same(r.Nek, _local.Nek));
+            return Adapters.FindAll(r => !r.Local && r.Kind != "AV" && Same(r.Nek, _local.Nek));
         }
 
         static bool Same(byte[] _x, byte[] _y)
@@ -115,7 +130,7 @@ namespace PlugSim
         /// <summary>One MME from the adapter to the host: MCTRL 1, MEHDR, MELEN, entry.</summary>
         static void Reply(Adapter _a, PhysicalAddress _host, int _mehdr, byte[] _entry)
         {
-            byte[] f = Frame(_host, _a.Loader ? DefaultStation : _a.Mac, 0x887B, 17 + _entry.Length);
+            byte[] f = Frame(_host, _a.Hp.Loader ? DefaultStation : _a.Mac, 0x887B, 17 + _entry.Length);
             f[14] = 1;
             f[15] = (byte)_mehdr;
             f[16] = (byte)Math.Min(255, _entry.Length);
@@ -250,8 +265,8 @@ namespace PlugSim
                         case 103:   // reset to the secondary loader
                             if (_to && _a.Kind == "85M")
                             {
-                                _a.Loader = true;
-                                _a.Committed = false;
+                                _a.Hp.Loader = true;
+                                _a.Hp.Committed = false;
                                 Log(_a.Mac + " loader");
                             }
                             break;
@@ -337,7 +352,7 @@ namespace PlugSim
             if (!_a.Local)
             {
                 // passed on by a local adapter under the key it transmits with
-                if (_f[15] == 4 && _f[17] == 1 && Adapters.Exists(l => l.Local && Same(l.TxDek ? l.DekSlot : l.Nek, _a.Dek)))
+                if (_f[15] == 4 && _f[17] == 1 && Adapters.Exists(l => l.Local && Same(l.Hp.TxDek ? l.Hp.DekSlot : l.Nek, _a.Dek)))
                     SetNek(_a, _host, Bytes(_f, 18, 8));
                 else
                     Log(_a.Mac + " key refused");
@@ -352,13 +367,13 @@ namespace PlugSim
                     SetNek(_a, _host, Bytes(_f, e + 1, 8));
                 else if (type == 4)
                 {
-                    _a.DekSlot = Bytes(_f, e + 1, 8);
-                    Log(_a.Mac + " dek slot " + ToHex(_a.DekSlot));
+                    _a.Hp.DekSlot = Bytes(_f, e + 1, 8);
+                    Log(_a.Mac + " dek slot " + ToHex(_a.Hp.DekSlot));
                 }
-                else if (type == 31 && _a.TxDek != (_f[e + 2] == 0))
+                else if (type == 31 && _a.Hp.TxDek != (_f[e + 2] == 0))
                 {
-                    _a.TxDek = _f[e + 2] == 0;
-                    Log(_a.Mac + " transmits under " + (_a.TxDek ? "dek slot" : "nek"));
+                    _a.Hp.TxDek = _f[e + 2] == 0;
+                    Log(_a.Mac + " transmits under " + (_a.Hp.TxDek ? "dek slot" : "nek"));
                 }
                 pos = e + _f[pos + 1];
             }
@@ -384,7 +399,7 @@ namespace PlugSim
             switch (mid)
             {
                 case 1:     // device version
-                    LoaderReply(_a, _host, mid, Cat(0, Encoding.ASCII.GetBytes(_a.Committed ? "INT5500 loader" : "INT5500 boot loader")));
+                    LoaderReply(_a, _host, mid, Cat(0, Encoding.ASCII.GetBytes(_a.Hp.Committed ? "INT5500 loader" : "INT5500 boot loader")));
                     break;
                 case 21:    // NVM read: address, length
                     LoaderReply(_a, _host, mid, Cat(0, Bytes(_f, d, 6), Bytes(nvm, (int)Be(_f, d, 4), (int)Be(_f, d + 4, 2))));
@@ -405,20 +420,20 @@ namespace PlugSim
                 case 129:   // module data: module, offset, length, data
                     uint id = Be(_f, d, 4), offset = Be(_f, d + 4, 4), len = Be(_f, d + 8, 2);
                     byte[] m;
-                    if (!_a.Modules.TryGetValue(id, out m) || m.Length < offset + len)
+                    if (!_a.Hp.Modules.TryGetValue(id, out m) || m.Length < offset + len)
                     {
                         byte[] grown = new byte[offset + len];
                         if (m != null)
                             Array.Copy(m, grown, Math.Min(m.Length, grown.Length));
-                        _a.Modules[id] = m = grown;
+                        _a.Hp.Modules[id] = m = grown;
                     }
                     Array.Copy(_f, d + 10, m, offset, len);
                     LoaderReply(_a, _host, mid, Cat(0, Bytes(_f, d, 8), Be((uint)m.Length, 4)));
                     break;
                 case 130:   // commit: the MAC image module carries the firmware version
-                    _a.Committed = true;
+                    _a.Hp.Committed = true;
                     byte[] image;
-                    if (_a.Modules.TryGetValue(MacImageModule, out image))
+                    if (_a.Hp.Modules.TryGetValue(MacImageModule, out image))
                     {
                         int end = Array.IndexOf(image, (byte)0);
                         _a.Firmware = Encoding.ASCII.GetString(image, 0, end < 0 ? image.Length : end);
@@ -427,10 +442,10 @@ namespace PlugSim
                     LoaderReply(_a, _host, mid, Cat(0, Bytes(_f, d, 4)));
                     break;
                 case 127:   // reset: the new firmware runs once modules are committed
-                    if (_a.Committed)
+                    if (_a.Hp.Committed)
                     {
-                        _a.Loader = false;
-                        _a.Modules.Clear();
+                        _a.Hp.Loader = false;
+                        _a.Hp.Modules.Clear();
                         Log(_a.Mac + " running");
                     }
                     break;
@@ -448,11 +463,11 @@ namespace PlugSim
         /// </summary>
         static byte[] Nvm(Adapter _a)
         {
-            if (_a.Nvm != null)
-                return _a.Nvm;
-            _a.Nvm = new byte[0x20000];
-            for (int i = 0; i < _a.Nvm.Length; i++)
-                _a.Nvm[i] = 0xFF;
+            if (_a.Hp.Nvm != null)
+                return _a.Hp.Nvm;
+            _a.Hp.Nvm = new byte[0x20000];
+            for (int i = 0; i < _a.Hp.Nvm.Length; i++)
+                _a.Hp.Nvm[i] = 0xFF;
             byte[] id = new byte[0x80];
             id[0] = 1;
             id[4] = 0x80;
@@ -464,8 +479,8 @@ namespace PlugSim
             for (int i = 0; i < 0x7C; i += 4)
                 x ^= BitConverter.ToUInt32(id, i);
             Array.Copy(BitConverter.GetBytes(~x), 0, id, 0x7C, 4);
-            Array.Copy(id, 0, _a.Nvm, MacIdentity, id.Length);
-            return _a.Nvm;
+            Array.Copy(id, 0, _a.Hp.Nvm, MacIdentity, id.Length);
+            return _a.Hp.Nvm;
         }
         #endregion
     }
