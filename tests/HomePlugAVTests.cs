@@ -22,7 +22,7 @@ namespace Tests
     public class HomePlugAVTests : IDisposable
     {
         internal const string LocalMac = "00B052AA0001", RemoteMac = "00B052AA0002";
-        static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../.."));
+        static readonly string Root = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(new Uri(typeof(HomePlugAVTests).Assembly.CodeBase).LocalPath), "../../../.."));
         readonly PlugSimRunner sim;
         readonly ProgramRun run;
 
@@ -207,6 +207,7 @@ namespace Tests
             Assert.Equal(new[] { "NetPlug.Upgrader.AV.Nvm", "NetPlug.Upgrader.AV.Ecriture", "NetPlug.Upgrader.AV.Enregistrement",
                                  "NetPlug.Upgrader.AV.Redemarrage", "NetPlug.Upgrader.AV.Termine" },
                          progress.Select(p => p.Key).Distinct());
+            Assert.All(progress, p => Assert.NotNull(Window.Strings.GetString(p.Key)));
         }
 
         [Fact]

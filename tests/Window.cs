@@ -62,6 +62,10 @@ namespace Tests
 
         public string Text(string _key) { return Form.RM.GetString(_key); }
 
+        /// <summary>The program's string table, as MainForm.RM reads it.</summary>
+        public static readonly System.Resources.ResourceManager Strings =
+            new System.Resources.ResourceManager("Main.Resources.SoftPlug", typeof(MainForm).Assembly);
+
         public T Find<T>(string _name) where T : Control { return (T)Form.Controls.Find(_name, true)[0]; }
 
         public TreeView Tree { get { return Find<TreeView>("IhmTree"); } }

@@ -50,6 +50,10 @@ namespace LorroTo
         /// Firmware AV embarqué, pour comparer les versions et mettre à jour les NetPlugs AV.
         /// </summary>
         public FirmwareAV.FirmwareAV FirmwareAV;
+        /// <summary>
+        /// Firmware 85M embarqué ; null s'il n'a pas pu être chargé.
+        /// </summary>
+        public FirmwareTurbo.FirmwareTurbo Firmware85M;
 
         // Sujets du menu Aide (textes Menu.Help.Aide.<sujet> et Help.Aide.<sujet>)
         private static readonly string[] aides = { "General", "Segments", "NetPlugs", "Stations" };
@@ -61,6 +65,8 @@ namespace LorroTo
         private bool changeTreeEnCours = false;
         // Vrai dès que les threads de scrutation sont lancés
         private static bool scrutsLances = false;
+        // Vrai quand les mises à jour trouvées ont été annoncées
+        private bool majAnnoncee = false;
         #endregion
 
         #region Main
@@ -112,6 +118,18 @@ namespace LorroTo
             }
 
             FirmwareAV = new global::FirmwareAV.FirmwareAV();
+            try
+            {
+                Firmware85M = new FirmwareTurbo.FirmwareTurbo();
+            }
+            catch (Exception _ex)
+            {
+                SoftPlugLogger.Info("Firmware85M", _ex);
+            }
+
+            // Recherche des mises à jour sur le Web
+            SoftPlugUpgrade.SoftPlugUpgrade.UpdateInfoUrl = ihmParam.WebUpdateUrl;
+            SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugVersion = typeof(MainForm).Assembly.GetName().Version;
 
             // Threads de scrutation
             StartScruts();
@@ -133,10 +151,12 @@ namespace LorroTo
                 StartScrut(new ThreadStart(ScrutIp2Host.ScrutIp2HostThread), "ScrutIp2Host");
                 StartScrut(new ThreadStart(ScrutRecvIp.ScrutRecvIpThread), "ScrutRecvIp");
                 StartScrut(new ThreadStart(ScrutSend.ScrutSendThread), "ScrutSend");
+                StartScrut(new ThreadStart(ScrutMajWeb.ScrutMajWebThread), "ScrutMajWeb");
             }
             ScrutIp2Host.Locked = false;
             ScrutRecvIp.Locked = false;
             ScrutSend.Locked = false;
+            ScrutMajWeb.Locked = false;
         }
 
         private static void StartScrut(ThreadStart _thread, string _nom)
@@ -388,6 +408,22 @@ namespace LorroTo
             stationForm.ShowStation();
             if (SoftPlug.ConfigModif && SoftPlug.Config.SaveAuto)
                 new MibXml(ihmParam.PathConfigName).WriteConfig();
+            AnnoncerMaj();
+        }
+
+        /// <summary>
+        /// Dit une fois à l'utilisateur ce que la recherche des mises à jour a trouvé : le
+        /// message, la version et l'adresse où la prendre.
+        /// </summary>
+        private void AnnoncerMaj()
+        {
+            if (majAnnoncee || (SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugNewVersion == null && SoftPlugUpgrade.SoftPlugUpgrade.Firmware85MNewVersion == null))
+                return;
+            majAnnoncee = true;
+            if (SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugNewVersion != null)
+                Message.Info("", SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugMsg + " (" + SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugNewVersion + ")", SoftPlugUpgrade.SoftPlugUpgrade.SoftPlugUrl);
+            if (SoftPlugUpgrade.SoftPlugUpgrade.Firmware85MNewVersion != null)
+                Message.Info("", SoftPlugUpgrade.SoftPlugUpgrade.Firmware85MMsg + " (" + SoftPlugUpgrade.SoftPlugUpgrade.Firmware85MNewVersion + ")", SoftPlugUpgrade.SoftPlugUpgrade.Firmware85MUrl);
         }
 
         private void MainFormResize(object sender, EventArgs e)
