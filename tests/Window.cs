@@ -11,7 +11,8 @@ namespace Tests
     /// <summary>
     /// The program's main window, started from a data folder of its own as the program starts,
     /// and the hands that work it: tree, menus, fields and buttons found by their names. Every
-    /// message box is answered OK; Message.Last tells what the user was told.
+    /// message box is answered OK (not the upgrade's progress popup, which the upgrade closes);
+    /// Message.Last tells what the user was told.
     /// </summary>
     public sealed class Window : IDisposable
     {
@@ -49,7 +50,7 @@ namespace Tests
             answer.Tick += delegate
             {
                 foreach (System.Windows.Forms.Form f in Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
-                    if (f.Modal)
+                    if (f.Modal && !(f is IhmProgressPopup))
                         f.DialogResult = DialogResult.OK;
             };
             answer.Start();
@@ -86,11 +87,11 @@ namespace Tests
             }
         }
 
-        /// <summary>Chooses a node, then an entry of its context menu (IhmMenuStation...).</summary>
-        public void Menu(string _node, string _entry)
+        /// <summary>Chooses a node, then an entry of its context menu (IhmMenu&lt;panel&gt;&lt;entry&gt;).</summary>
+        public void Menu(string _node, string _entry, string _panel = "Station")
         {
             Tree.SelectedNode = Node(_node);
-            ToolStripItem item = Tree.ContextMenuStrip.Items["IhmMenuStation" + _entry];
+            ToolStripItem item = Tree.ContextMenuStrip.Items["IhmMenu" + _panel + _entry];
             if (!item.Available)
                 throw new InvalidOperationException(_entry + " is not offered on " + _node);
             item.PerformClick();
@@ -108,9 +109,9 @@ namespace Tests
 
         public void Type(string _name, string _text) { Find<TextBox>(_name).Text = _text; }
 
-        public void Ok()
+        public void Ok(string _panel = "Station")
         {
-            Find<Button>("IhmStationOK").PerformClick();
+            Find<Button>("Ihm" + _panel + "OK").PerformClick();
             Application.DoEvents();
         }
 

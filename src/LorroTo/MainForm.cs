@@ -45,6 +45,7 @@ namespace LorroTo
         private System.Windows.Forms.Timer IhmTimer;
 
         private StationForm stationForm;
+        private NetPlugForm netPlugForm;
         private HelpForm helpForm;
         /// <summary>
         /// Firmware AV embarqué, pour comparer les versions et mettre à jour les NetPlugs AV.
@@ -59,6 +60,8 @@ namespace LorroTo
         private static readonly string[] aides = { "General", "Segments", "NetPlugs", "Stations" };
         // Station coupée, en attente d'être collée sur une NetPlug
         private Station stationCoupee = null;
+        // NetPlug coupée, en attente d'être collée sur un segment
+        private NetPlug netPlugCoupee = null;
         // Présences affichées dans l'arbre, pour le reconstruire quand elles changent
         private string presenceAffichee = "";
         // Vrai pendant la reconstruction de l'arbre : la sélection ne change pas de panneau
@@ -178,6 +181,7 @@ namespace LorroTo
             foreach (ToolStripItem _item in IhmMenuAide.DropDownItems)
                 _item.Text = RM.GetString("Menu.Help.Aide." + _item.Tag);
             stationForm.SetLabels();
+            netPlugForm.SetLabels();
             helpForm.SetLabels();
         }
 
@@ -245,6 +249,7 @@ namespace LorroTo
         {
             IhmRightPanelTitle.Text = "";
             stationForm.Hide();
+            netPlugForm.Hide();
             helpForm.Hide();
         }
 
@@ -259,7 +264,7 @@ namespace LorroTo
             if (_tag is Station)
                 stationForm.ShowStation((Station)_tag);
             else if (_tag is NetPlug)
-                IhmRightPanelTitle.Text = ((NetPlug)_tag).NetPlugName;
+                netPlugForm.ShowNetPlug((NetPlug)_tag);
             else if (_tag is Segment)
                 IhmRightPanelTitle.Text = ((Segment)_tag).SegName;
         }
@@ -406,6 +411,7 @@ namespace LorroTo
                 SoftPlug.TreeModif.NetPlugs = true;
             IhmChangeTree();
             stationForm.ShowStation();
+            netPlugForm.ShowNetPlug();
             if (SoftPlug.ConfigModif && SoftPlug.Config.SaveAuto)
                 new MibXml(ihmParam.PathConfigName).WriteConfig();
             AnnoncerMaj();
@@ -429,6 +435,7 @@ namespace LorroTo
         private void MainFormResize(object sender, EventArgs e)
         {
             stationForm.FormResize(IhmRightPanel.ClientSize.Width, IhmRightPanel.ClientSize.Height);
+            netPlugForm.FormResize(IhmRightPanel.ClientSize.Width, IhmRightPanel.ClientSize.Height);
             helpForm.FormResize(IhmRightPanel.ClientSize.Width, IhmRightPanel.ClientSize.Height);
         }
 
@@ -465,10 +472,19 @@ namespace LorroTo
             IhmMenu.Name = "IhmMenu";
             IhmMenu.Items.AddRange(new ToolStripItem[] { IhmMenuFichier, IhmMenuAide });
 
-            // Menu contextuel de l'arbre : les entrées publiques de StationForm
+            // Menu contextuel de l'arbre : les entrées publiques de NetPlugForm et de StationForm
             IhmTreeMenu = new ContextMenuStrip();
             IhmTreeMenu.Name = "IhmTreeMenu";
             IhmTreeMenu.Opening += new System.ComponentModel.CancelEventHandler(IhmTreeMenuOpening);
+            AjouterEntree("NetPlug", "Renommer", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(netPlugForm.RenommerClick); });
+            AjouterEntree("NetPlug", "Modifier", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(netPlugForm.ModifierClick); });
+            AjouterEntree("NetPlug", "Activer", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(netPlugForm.ActiverClick); });
+            AjouterEntree("NetPlug", "Upgrader", delegate(object _o) { return _o is NetPlug && (((NetPlug)_o).NetPlugProtocol == HomePlugProtocol.HomePlug85M || ((NetPlug)_o).NetPlugProtocol == HomePlugProtocol.HomePlugAV); }, delegate { Agir<NetPlug>(netPlugForm.UpgraderClick); });
+            AjouterEntree("NetPlug", "MasquerStations", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(netPlugForm.MasquerStationsClick); });
+            AjouterEntree("NetPlug", "Couper", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(delegate(NetPlug _np) { netPlugCoupee = _np; }); });
+            AjouterEntree("NetPlug", "Coller", delegate(object _o) { return _o is Segment && netPlugCoupee != null; }, delegate { Agir<Segment>(delegate(Segment _seg) { netPlugForm.CollerClick(netPlugCoupee, _seg); netPlugCoupee = null; }); });
+            AjouterEntree("NetPlug", "Supprimer", delegate(object _o) { return _o is NetPlug; }, delegate { Agir<NetPlug>(netPlugForm.SupprimerClick); });
+            AjouterEntree("NetPlug", "Nouvelle", delegate(object _o) { return _o is Segment; }, delegate { Agir<Segment>(netPlugForm.NouvelleNetPlugClick); });
             AjouterEntree("Station", "Renommer", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.RenommerClick); });
             AjouterEntree("Station", "Modifier", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(stationForm.ModifierClick); });
             AjouterEntree("Station", "Couper", delegate(object _o) { return _o is Station; }, delegate { Agir<Station>(delegate(Station _s) { stationCoupee = _s; }); });
@@ -503,11 +519,15 @@ namespace LorroTo
             stationForm = new StationForm(this);
             stationForm.Location = new Point(0, 0);
             stationForm.Hide();
+            netPlugForm = new NetPlugForm(this);
+            netPlugForm.Location = new Point(0, 0);
+            netPlugForm.Hide();
             helpForm = new HelpForm(this);
             helpForm.Location = new Point(0, 0);
             helpForm.Hide();
             IhmRightPanel.Controls.Add(IhmRightPanelTitle);
             IhmRightPanel.Controls.Add(stationForm);
+            IhmRightPanel.Controls.Add(netPlugForm);
             IhmRightPanel.Controls.Add(helpForm);
             IhmRightPanelTitle.BringToFront();
 
