@@ -83,10 +83,10 @@ namespace Tests
             return false;
         }
 
-        public static string Adapter(string _mac, string _kind, bool _local, string _firmware, string _dek, string _nek, string _stations)
+        public static string Adapter(string _mac, string _kind, bool _local, string _firmware, string _dek, string _nek, string _stations, int _rate = 0)
         {
             return "<Adapter mac=\"" + _mac + "\" kind=\"" + _kind + "\" local=\"" + (_local ? "true" : "false") + "\" firmware=\"" + _firmware +
-                   "\" dek=\"" + _dek + "\" nek=\"" + _nek + "\">" + _stations + "</Adapter>";
+                   "\" dek=\"" + _dek + "\" nek=\"" + _nek + (_rate > 0 ? "\" rate=\"" + _rate : "") + "\">" + _stations + "</Adapter>";
         }
 
         public static string Station(string _mac, int _ip)

@@ -67,6 +67,9 @@ namespace SoftPlugNetIf
             // Created before enumeration so UsedDeviceCount returns 0 rather than throwing if the
             // adapter lookup fails.
             usedPcapDevices = new PcapDeviceList();
+            // The devices kept are published once opened and filtered: the reception thread reads
+            // the list meanwhile and would open a device it finds closed on its own.
+            PcapDeviceList used = new PcapDeviceList();
             try
             {
                 allPcapDevices = SharpPcap.GetAllDevices();
@@ -98,7 +101,7 @@ namespace SoftPlugNetIf
                     // be used as a frame source.
                     if ((nd.MacAddress != null) && (nd.IpAddress != null) && (!nd.MacAddress.Equals("")) && (!nd.IpAddress.Equals("")))   // filtre sur des entrées mac valides
                     {
-                        usedPcapDevices.Add(dev);
+                        used.Add(dev);
                         // A value that fails to parse is skipped silently, but the device stays in
                         // usedPcapDevices, and if the IP fails, its MAC is already in the list.
                         try
@@ -118,12 +121,12 @@ namespace SoftPlugNetIf
                 }
             }
             // Adapters were found but none had an address, which is also fatal.
-            if (usedPcapDevices.Count == 0)
+            if (used.Count == 0)
             {
                 SoftPlugLogger.Info("Pas d'adaptateur de type réseau disponible");
                 throw new Exception("No winpcap netAdapter");
             }
-            foreach (PcapDevice dev in usedPcapDevices)
+            foreach (PcapDevice dev in used)
             {
                 // Opened in non-promiscuous mode
                 dev.PcapOpen(false, 20);
@@ -135,6 +138,7 @@ namespace SoftPlugNetIf
                 // NetIfGetNextPacket.
                 dev.PcapSetFilter(filter);
             }
+            usedPcapDevices = used;
         }
 
         public static int DeviceCount

@@ -3,7 +3,7 @@
 // MMV, MMTYPE little-endian, OUI 00:B0:52 for vendor messages, a request code + 1 is its
 // confirmation), written from the message layouts:
 //  - VS_SW_VER: firmware version; VS_NW_INFO: the adapters sharing its NMK, with the PHY rates of
-//    the stand-in's powerline; VS_RD_MOD: its parameter block (MAC, DAK, NMK at 0x64);
+//    the stand-in's powerline (or the adapter's own rate); VS_RD_MOD: its parameter block (MAC, DAK, NMK at 0x64);
 //    CM_BRG_INFO: its stations;
 //  - VS_SET_KEY: sets its own NMK, or a remote adapter's NMK when the DAK given is that adapter's;
 //  - VS_GET_NVM, VS_WR_MOD (checksum checked), VS_MOD_NVM, VS_RS_DEV: an image written and
@@ -83,8 +83,8 @@ namespace PlugSim
                         r[45 + 15 * i] = (byte)(i + 2);
                         if (peers[i].Stations.Count > 0)
                             Array.Copy(peers[i].Stations[0].Mac.GetAddressBytes(), 0, r, 46 + 15 * i, 6);
-                        r[52 + 15 * i] = AvRateTx;
-                        r[53 + 15 * i] = AvRateRx;
+                        r[52 + 15 * i] = (byte)(peers[i].Rate > 0 ? peers[i].Rate : AvRateTx);
+                        r[53 + 15 * i] = (byte)(peers[i].Rate > 0 ? peers[i].Rate : AvRateRx);
                     }
                     break;
                 case 0xA024: // VS_RD_MOD of the parameter block: MAC at 0x0C, DAK at 0x12, NMK at 0x64

@@ -7,8 +7,9 @@
 //   mono PlugSim.exe <settings.xml> <interface>
 //
 // Settings: <PlugSim><Adapter mac="00B052000001" kind="14M|85M|AV" local="true"
-//             firmware="…" dek="hex key" nek="hex key"><Station mac="…" ip="…"/></Adapter></PlugSim>
-// (14M/85M keys are 8 bytes, AV keys (DAK, NMK) 16 bytes.)
+//             firmware="…" dek="hex key" nek="hex key" rate="…"><Station mac="…" ip="…"/></Adapter></PlugSim>
+// (14M/85M keys are 8 bytes, AV keys (DAK, NMK) 16 bytes; rate, optional, is the PHY rate in
+// Mbit/s of an AV adapter's link.)
 using System;
 using System.Collections.Generic;
 using System.Net;
@@ -33,6 +34,7 @@ namespace PlugSim
         public string Firmware;
         public byte[] Dek;
         public byte[] Nek;
+        public int Rate;
         public List<Station> Stations = new List<Station>();
     }
 
@@ -106,6 +108,7 @@ namespace PlugSim
                 ad.Firmware = a.GetAttribute("firmware");
                 ad.Dek = Hex(a.GetAttribute("dek"));
                 ad.Nek = Hex(a.GetAttribute("nek"));
+                ad.Rate = a.HasAttribute("rate") ? int.Parse(a.GetAttribute("rate")) : 0;
                 foreach (XmlElement s in a.SelectNodes("Station"))
                     ad.Stations.Add(new Station {
                         Mac = PhysicalAddress.Parse(s.GetAttribute("mac").ToUpper()),
