@@ -15,7 +15,8 @@ namespace Tests
 {
     /// <summary>
     /// The NetPlug panel through the window's tree menu, against the adapters' stand-in: the
-    /// adapters on the factory keys, the config's networks on keys of their own.
+    /// adapters on the factory keys (unless a test says otherwise), the config's networks on
+    /// keys of their own.
     /// </summary>
     [Collection("net")]
     public class NetPlugTests
@@ -254,6 +255,8 @@ namespace Tests
                     Act(w, name, "Activer");
                     Assert.Equal(Told(w, "NetPlug.Activer.Err003", SoftPlug.NetPlugs.GetNetPlugByName(name)), Message.Last);
                 }
+                // a 14M has no firmware the program upgrades
+                Assert.Throws<InvalidOperationException>(() => w.Menu("Garage", "Upgrader", "NetPlug"));
                 string maison = ((Segment)w.Node("Maison").Tag).SegNEK.KeyxToString, etage = ((Segment)w.Node("Etage").Tag).SegNEK.KeyxToString;
                 foreach (string mac in new[] { Bureau, Garage, Salon })
                     Assert.True(sim.Logged(mac + " nek " + maison), mac);

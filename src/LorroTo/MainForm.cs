@@ -354,6 +354,10 @@ namespace LorroTo
 
         private void IhmTreeMenuOpening(object sender, System.ComponentModel.CancelEventArgs e)
         {
+            // Le menu s'ouvre avant le clic sur le noeud : le noeud sous la souris est choisi d'abord
+            TreeNode _node = IhmTree.GetNodeAt(IhmTree.PointToClient(Control.MousePosition));
+            if (_node != null)
+                IhmTree.SelectedNode = _node;
             MajMenuArbre();
             e.Cancel = true;
             foreach (ToolStripItem _item in IhmTreeMenu.Items)

@@ -3,8 +3,8 @@
 // MMV, MMTYPE little-endian, OUI 00:B0:52 for vendor messages, a request code + 1 is its
 // confirmation), written from the message layouts:
 //  - VS_SW_VER: firmware version; VS_NW_INFO: the adapters sharing its NMK, with the PHY rates of
-//    the stand-in's powerline (or the adapter's own rate); VS_RD_MOD: its parameter block (MAC, DAK, NMK at 0x64);
-//    CM_BRG_INFO: its stations;
+//    the stand-in's powerline (or the adapter's own rate); VS_RD_MOD: its parameter block (MAC,
+//    DAK, NMK at 0x64); CM_BRG_INFO: its stations;
 //  - VS_SET_KEY: sets its own NMK, or a remote adapter's NMK when the DAK given is that adapter's;
 //  - VS_GET_NVM, VS_WR_MOD (checksum checked), VS_MOD_NVM, VS_RS_DEV: an image written and
 //    committed becomes its firmware at the reset; it then reports the "…-MAC-…" version the
