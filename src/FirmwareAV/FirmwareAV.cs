@@ -165,25 +165,6 @@ namespace FirmwareAV
 		  }
 
 		  /// <summary>
-		  /// Takes the text after the first '-' and reads four '-'-separated decimal fields:
-		  /// "MAC-1-2-3-4" gives 1, 2, 3, 4.
-		  /// </summary>
-		  int[] ExtractVerNums(string strVer)
-		  {
-				string[] verListe = strVer.Substring(strVer.IndexOf('-') + 1).Split('-');
-
-				if (verListe.Length < 4)
-					 throw new ArgumentException("Unknown version format");
-
-				int[] nums = new int[4];
-				for (int i = 0; i < 4; i++)
-				{
-					 nums[i] = Convert.ToInt32(verListe[i], 10);
-				}
-				return nums;
-		  }
-
-		  /// <summary>
 		  /// Returns '&lt;', '&gt;' or '=' for the adapter version against the embedded firmware
 		  /// version, comparing the four fields after "MAC-" in order, or 'x' for null, another
 		  /// adapter type or a version that cannot be read.
@@ -195,8 +176,8 @@ namespace FirmwareAV
 					 if (VerString == null || VerString.IndexOf(AdapterTypeStr) == -1)
 						  return 'x';
 
-					 int[] VerNums = this.ExtractVerNums(VerString.Substring(VerString.IndexOf("MAC-")));
-					 int[] ReqVers = this.ExtractVerNums(FirmwareVersionStr.Substring(FirmwareVersionStr.IndexOf("MAC-")));
+					 int[] VerNums = FirmwareTurbo.FirmwareTurbo.ExtractVerNums(VerString.Substring(VerString.IndexOf("MAC-")));
+					 int[] ReqVers = FirmwareTurbo.FirmwareTurbo.ExtractVerNums(FirmwareVersionStr.Substring(FirmwareVersionStr.IndexOf("MAC-")));
 
 					 // Fields are compared in order; the first unequal one decides.
 					 for (int i = 0; i < 4; i++)

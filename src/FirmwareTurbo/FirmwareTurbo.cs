@@ -156,7 +156,7 @@ namespace FirmwareTurbo
 		  /// Takes the text after the first '-' and reads four '-'-separated decimal fields:
 		  /// "MAC-1-2-3-4" gives 1, 2, 3, 4.
 		  /// </summary>
-		  int[] ExtractVerNums(string strVer)
+		  internal static int[] ExtractVerNums(string strVer)
 		  {
 				string[] verListe;
 
@@ -196,8 +196,8 @@ namespace FirmwareTurbo
 					 // handled below.
 					 string strProperVers = VerString.Substring(VerString.IndexOf("MAC-"));
 
-					 int[] VerNums = this.ExtractVerNums(strProperVers);
-					 int[] ReqVers = this.ExtractVerNums(firmwareTurbo1_8.FirmwareVersionStr);
+					 int[] VerNums = ExtractVerNums(strProperVers);
+					 int[] ReqVers = ExtractVerNums(firmwareTurbo1_8.FirmwareVersionStr);
 
 					 // Fields are compared in order; the first unequal one decides.
 					 for (int i = 0; i < 4; i++)
