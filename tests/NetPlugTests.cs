@@ -29,7 +29,7 @@ namespace Tests
         static readonly string Nek = Hex("HomePlug", HomePlugKeyType.HomePlug14M85M_NEK), Nmk = Hex("HomePlugAV", HomePlugKeyType.HomePlugAV_NMK);
 
         /// <summary>The adapters of the config: 85M local and remote, 14M remote, AV local and remote (on a medium link).</summary>
-        static string Adapters(string _dakChambre2 = "DistanteAV", string _nmk = null)
+        internal static string Adapters(string _dakChambre2 = "DistanteAV", string _nmk = null)
         {
             string nmk = _nmk ?? Nmk;
             return Adapter(Salon, "85M", true, Fw85M, "", Nek, "")
@@ -49,7 +49,7 @@ namespace Tests
             return "<Segment><Name>" + _name + "</Name><Type>" + _type + "</Type>" + _key + "<NetPlugs>" + string.Concat(_netPlugs) + "</NetPlugs></Segment>";
         }
 
-        static string Config(bool _nekAuto = false)
+        internal static string Config(bool _nekAuto = false)
         {
             return "<SoftPlug><Global><SaveAuto>False</SaveAuto><NekAuto>" + _nekAuto + "</NekAuto><Interface>" + TestNetwork.Here + "</Interface></Global><Segments>" +
                 Segment("Maison", "HomePlug14M85M", "<NEKa>MaisonCle</NEKa>", NetPlug("Salon", Salon, null, "CPL85M"),
@@ -63,13 +63,13 @@ namespace Tests
 
         static string Shown(Window _w, string _label) { return _w.Find<Label>(_label).Text; }
 
-        static void Act(Window _w, string _netPlug, string _entry)
+        internal static void Act(Window _w, string _netPlug, string _entry)
         {
             _w.Menu(_netPlug, _entry, "NetPlug");
             _w.Ok("NetPlug");
         }
 
-        static string Told(Window _w, string _key, NetPlug _np) { return _w.Text(_key) + "\n" + _np; }
+        internal static string Told(Window _w, string _key, NetPlug _np) { return _w.Text(_key) + "\n" + _np; }
 
         [Fact]
         public void ANetPlugIsShownAndTheTimerKeepsItsStateRatesAndFirmwareUpToDate()

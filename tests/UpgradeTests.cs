@@ -52,6 +52,22 @@ namespace Tests
         }
 
         [Fact]
+        public void ARemoteAVNetPlugUpgradedFromThePanelTakesItsSegmentKeyThroughItsDAK()
+        {
+            const string local = "00B0520000A1", remote = "00B0520000A2";
+            using (PlugSimRunner sim = new PlugSimRunner(NetPlugTests.Adapters()))
+            using (Window w = new Window(NetPlugTests.Config()))
+            {
+                Assert.True(Until(() => Plug(local).NetPlugIsRoot && Plug(remote).NetPlugPresent, 15000));
+                NetPlugTests.Act(w, "Chambre 2", "Upgrader");
+                Assert.Equal(NetPlugTests.Told(w, "NetPlug.Upgrader.Err003", Plug(remote)), LorroTo.Message.Last);
+                Assert.True(sim.Logged("adapter " + remote + " firmware " + new FirmwareAV.FirmwareAV().FirmwareVersionStr));
+                Assert.True(sim.Logged("adapter " + remote + " nmk " + ((Segment)w.Node("Etage").Tag).SegNEK.KeyxToString));
+                Assert.DoesNotContain(sim.Lines, l => l.StartsWith("adapter " + local + " nmk "));
+            }
+        }
+
+        [Fact]
         public void CompareVersionsOrdersAgainstTheEmbeddedFirmware()
         {
             FirmwareTurbo.FirmwareTurbo firmware = new FirmwareTurbo.FirmwareTurbo();

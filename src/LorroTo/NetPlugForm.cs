@@ -1618,10 +1618,11 @@ namespace LorroTo
             // or failed. The displayed and compared version then has to come from a fresh report,
             // not from the value read before the upgrade.
             _netPlug.NetPlugFirmwareVersion = null;
-            // Puts back the root flag captured before the upgrade, then TouchRoot is called on the
-            // plug.
+            // Puts back the root flag captured before the upgrade; TouchRoot is called only on a
+            // plug that was root before it.
             _netPlug.NetPlugIsRoot = _isRoot;
-            _netPlug.TouchRoot();
+            if (_isRoot == true)
+                _netPlug.TouchRoot();
 
             // dés que l'on fait une mise à jour, on perd le DEK
             bool _envoyeCle = false;
