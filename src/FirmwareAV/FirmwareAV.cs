@@ -179,17 +179,7 @@ namespace FirmwareAV
 					 int[] VerNums = FirmwareTurbo.FirmwareTurbo.ExtractVerNums(VerString.Substring(VerString.IndexOf("MAC-")));
 					 int[] ReqVers = FirmwareTurbo.FirmwareTurbo.ExtractVerNums(FirmwareVersionStr.Substring(FirmwareVersionStr.IndexOf("MAC-")));
 
-					 // Fields are compared in order; the first unequal one decides.
-					 for (int i = 0; i < 4; i++)
-					 {
-						  if (VerNums[i] < ReqVers[i])
-								return '<';
-
-						  if (VerNums[i] > ReqVers[i])
-								return '>';
-					 }
-
-					 return '=';
+					 return FirmwareTurbo.FirmwareTurbo.CompareVerNums(VerNums, ReqVers);
 				}
 				catch (Exception)
 				{

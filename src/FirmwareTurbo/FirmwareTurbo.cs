@@ -182,6 +182,23 @@ namespace FirmwareTurbo
 		  }
 
 		  /// <summary>
+		  /// Compares the version fields in order; the first unequal one decides.
+		  /// </summary>
+		  internal static char CompareVerNums(int[] VerNums, int[] ReqVers)
+		  {
+				for (int i = 0; i < 4; i++)
+				{
+					 if (VerNums[i] < ReqVers[i])
+						  return '<';
+
+					 if (VerNums[i] > ReqVers[i])
+						  return '>';
+				}
+
+				return '=';
+		  }
+
+		  /// <summary>
 		  /// Returns '&lt;', '&gt;' or '=' for the adapter version against the embedded firmware
 		  /// version, or 'x' if the adapter type does not match.
 		  /// </summary>
@@ -199,17 +216,7 @@ namespace FirmwareTurbo
 					 int[] VerNums = ExtractVerNums(strProperVers);
 					 int[] ReqVers = ExtractVerNums(firmwareTurbo1_8.FirmwareVersionStr);
 
-					 // Fields are compared in order; the first unequal one decides.
-					 for (int i = 0; i < 4; i++)
-					 {
-						  if (VerNums[i] < ReqVers[i])
-								return '<';
-
-						  if (VerNums[i] > ReqVers[i])
-								return '>';
-					 }
-
-					 return '=';
+					 return CompareVerNums(VerNums, ReqVers);
 				}
 				catch (ArgumentOutOfRangeException)
 				{
