@@ -93,7 +93,7 @@ namespace FirmwareAV
 				try
 				{
 					 byte[] image = null;
-					 int imageLen = LoadResFile(ref image, MACFirmwareFileStr);
+					 int imageLen = FirmwareTurbo1_8.FirmwareTurbo1_8.LoadResFile(ref image, MACFirmwareFileStr, "FirmwareAV");
 					 SoftPlugLogger.Info("FirmwareAV.Upgrader NetPlug=" + _netPlug + " imageLen=" + imageLen);
 					 HomePlugAVPacket.upgradeMacAddr = mac;
 
@@ -185,31 +185,6 @@ namespace FirmwareAV
 				{
 					 return 'x';
 				}
-		  }
-
-		  /// <summary>
-		  /// Reads a named embedded resource into a new buffer and returns the number of bytes
-		  /// read.
-		  /// </summary>
-		  private int LoadResFile(ref byte[] FileBuffer, string ResName)
-		  {
-				int iLoaded = 0;
-
-				try
-				{
-					 System.IO.Stream myStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FirmwareAV.Resources." + ResName);
-					 if (myStream == null)
-						  throw new System.ArgumentException("Unknown Resource");
-
-					 FileBuffer = new byte[(int)myStream.Length];
-					 iLoaded = myStream.Read(FileBuffer, 0, (int)myStream.Length);
-				}
-				catch (Exception exc)
-				{
-					 throw new System.Exception("FirmwareAV.LoadResFile( " + ResName + ") : " + exc.Message, exc);
-				}
-
-				return iLoaded;
 		  }
 	 }
 }

@@ -109,15 +109,15 @@ namespace FirmwareTurbo1_8
 
 		  /// <summary>
 		  /// Reads a named embedded resource into a new buffer and returns the number of bytes
-		  /// read.
+		  /// read. Owner names the namespace whose Resources folder holds it.
 		  /// </summary>
-		  private int LoadResFile(ref byte[] FileBuffer, string ResName)
+		  internal static int LoadResFile(ref byte[] FileBuffer, string ResName, string Owner = "FirmwareTurbo1_8")
 		  {
 				int iLoaded = 0;
 
 				try
 				{
-					 System.IO.Stream myStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream("FirmwareTurbo1_8.Resources." + ResName);
+					 System.IO.Stream myStream = System.Reflection.Assembly.GetExecutingAssembly().GetManifestResourceStream(Owner + ".Resources." + ResName);
 					 if (myStream == null)
 						  throw new System.ArgumentException("Unknown Resource");
 
@@ -131,7 +131,7 @@ namespace FirmwareTurbo1_8
 				{
 					 // Every failure is wrapped with the resource name so the caller sees which
 					 // file failed.
-					 throw new System.Exception("FirmwareTurbo1_8.LoadResFile( " + ResName + ") : " + exc.Message, exc);
+					 throw new System.Exception(Owner + ".LoadResFile( " + ResName + ") : " + exc.Message, exc);
 				}
 
 				return iLoaded;
