@@ -73,5 +73,23 @@ namespace SelroNor
             _b[_pos + 2] = (byte)(_value >> 8);
             _b[_pos + 3] = (byte)_value;
         }
+
+        public static void SetByte4FromIntLSB(byte[] _b, uint _pos, uint _value)
+        {
+            for (int i = 0; i < 4; i++)
+                _b[_pos + i] = (byte)(_value >> (8 * i));
+        }
+
+        /// <summary>
+        /// Complement of the XOR of the 32-bit little-endian words in _len bytes from _pos
+        /// (trailing bytes left out).
+        /// </summary>
+        public static uint Checksum32LSB(byte[] _b, uint _pos, uint _len)
+        {
+            uint checksum = 0;
+            for (uint i = 0; i + 4 <= _len; i += 4)
+                checksum ^= GetIntFromByte4LSB(_b, _pos + i);
+            return ~checksum;
+        }
     }
 }

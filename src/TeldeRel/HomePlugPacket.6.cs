@@ -261,10 +261,7 @@ namespace TeldeRel
             byte[] macIdentity = new byte[MACIdentity.LEN];
             Array.Copy(lastReadNvmData, macIdentity, MACIdentity.LEN);
             // CRC : complément du XOR des mots de 32 bits (poids faible d'abord) qui le précèdent
-            uint crc = 0;
-            for (uint pos = 0; pos < MACIdentity.CRC_POS; pos += 4)
-                crc ^= HexEncoding.GetIntFromByte4LSB(macIdentity, pos);
-            if (~crc != HexEncoding.GetIntFromByte4LSB(macIdentity, MACIdentity.CRC_POS))
+            if (HexEncoding.Checksum32LSB(macIdentity, 0, MACIdentity.CRC_POS) != HexEncoding.GetIntFromByte4LSB(macIdentity, MACIdentity.CRC_POS))
                 return UpgradeError.ChecksumError;
 
             // Les en-têtes BootROM et NVRAM sont lus dans l'image du chargeur : les construire

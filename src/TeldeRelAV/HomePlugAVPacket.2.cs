@@ -163,8 +163,8 @@ namespace TeldeRelAV
             req[UpgradeFields.WR_REQ_MODULEID_POS] = _moduleID;
             req[UpgradeFields.WR_REQ_LENGTH_POS] = (byte)(_dataLen & 0xFF);
             req[UpgradeFields.WR_REQ_LENGTH_POS + 1] = (byte)(_dataLen >> 8);
-            SetByte4LSB(req, UpgradeFields.WR_REQ_OFFSET_POS, (uint)_dataOffset);
-            SetByte4LSB(req, UpgradeFields.WR_REQ_CHECKSUM_POS, Checksum32(_data, _dataOffset, _dataLen));
+            HexEncoding.SetByte4FromIntLSB(req, UpgradeFields.WR_REQ_OFFSET_POS, (uint)_dataOffset);
+            HexEncoding.SetByte4FromIntLSB(req, UpgradeFields.WR_REQ_CHECKSUM_POS, HexEncoding.Checksum32LSB(_data, (uint)_dataOffset, (uint)_dataLen));
             Array.Copy(_data, _dataOffset, req, UpgradeFields.WR_REQ_DATA_POS, _dataLen);
             return SendMME(_macAddr, HomePlugAV_MMTYPE.WriteModuleData, req, req.Length);
         }
@@ -183,23 +183,6 @@ namespace TeldeRelAV
         public static bool SendResetDevice(PhysicalAddress _macAddr)
         {
             return SendMME(_macAddr, HomePlugAV_MMTYPE.ResetDevice, null, 0);
-        }
-
-        /// <summary>
-        /// Complement of the XOR of the 32-bit little-endian words (trailing bytes left out).
-        /// </summary>
-        private static uint Checksum32(byte[] _data, int _offset, int _len)
-        {
-            uint checksum = 0;
-            for (int i = 0; i + 4 <= _len; i += 4)
-                checksum ^= HexEncoding.GetIntFromByte4LSB(_data, (uint)(_offset + i));
-            return ~checksum;
-        }
-
-        private static void SetByte4LSB(byte[] _b, int _pos, uint _value)
-        {
-            for (int i = 0; i < 4; i++)
-                _b[_pos + i] = (byte)(_value >> (8 * i));
         }
         #endregion
 

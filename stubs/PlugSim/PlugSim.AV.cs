@@ -199,14 +199,14 @@ namespace PlugSim
             return (uint)(_b[_pos] | _b[_pos + 1] << 8 | _b[_pos + 2] << 16 | _b[_pos + 3] << 24);
         }
 
-        static void SetLe32(byte[] _b, int _pos, uint _v)
+        internal static void SetLe32(byte[] _b, int _pos, uint _v)
         {
             for (int i = 0; i < 4; i++)
                 _b[_pos + i] = (byte)(_v >> 8 * i);
         }
 
         /// <summary>Complement of the XOR of the 32-bit little-endian words.</summary>
-        static uint Checksum32(byte[] _b, int _pos, int _len)
+        internal static uint Checksum32(byte[] _b, int _pos, int _len)
         {
             uint c = 0;
             for (int i = 0; i + 4 <= _len; i += 4)

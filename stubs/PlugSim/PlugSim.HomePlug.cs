@@ -475,10 +475,7 @@ namespace PlugSim
             Array.Copy(Key8(_a.Dek), 0, id, 0x53, 8);
             id[0x5B] = 1;
             Array.Copy(Key8(_a.Nek), 0, id, 0x5C, 8);
-            uint x = 0;
-            for (int i = 0; i < 0x7C; i += 4)
-                x ^= BitConverter.ToUInt32(id, i);
-            Array.Copy(BitConverter.GetBytes(~x), 0, id, 0x7C, 4);
+            PlugSim.SetLe32(id, 0x7C, PlugSim.Checksum32(id, 0, 0x7C));
             Array.Copy(id, 0, _a.Hp.Nvm, MacIdentity, id.Length);
             return _a.Hp.Nvm;
         }
