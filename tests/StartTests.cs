@@ -76,17 +76,12 @@ namespace Tests
         {
             using (Window w = new Window(Window.Config()))
             {
-                bool shown = false;
-                Timer probe = new Timer { Interval = 10 };
-                probe.Tick += delegate { shown |= Application.OpenForms.Cast<Form>().Any(f => f.Modal); };
-                probe.Start();
                 System.Threading.Thread worker = new System.Threading.Thread(() => Message.Err("", "Echec", "détail"));
                 worker.Start();
                 Assert.True(worker.Join(2000));
                 Assert.Equal("Echec\ndétail", Message.Last);
                 w.Wait(500);
-                probe.Dispose();
-                Assert.True(shown);
+                Assert.Equal(1, w.Answered);
             }
         }
 

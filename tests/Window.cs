@@ -34,6 +34,8 @@ namespace Tests
         public readonly MainForm Form;
         readonly string cwd = Environment.CurrentDirectory;
         readonly Timer answer = new Timer();
+        /// <summary>How many message boxes were answered.</summary>
+        public int Answered;
 
         /// <summary>Starts the window on this config (null: no file).</summary>
         public Window(string _config)
@@ -51,7 +53,10 @@ namespace Tests
             {
                 foreach (System.Windows.Forms.Form f in Application.OpenForms.Cast<System.Windows.Forms.Form>().ToList())
                     if (f.Modal && !(f is IhmProgressPopup))
+                    {
                         f.DialogResult = DialogResult.OK;
+                        Answered++;
+                    }
             };
             answer.Start();
             Form = new MainForm();
