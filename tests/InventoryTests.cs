@@ -110,6 +110,33 @@ namespace Tests
             Assert.Equal("admin", v.StaIpCfgMngtPasswd);
         }
 
+        [Fact]
+        public void AChangeThatFailsLosesNothing()
+        {
+            SoftPlug.Segments.InitNoSegment();
+            Segment maison = new Segment("Maison", SegmentType.HomePlug14M85M, "MaisonSecret");
+            SoftPlug.Segments.Add(maison);
+            Assert.ThrowsAny<ArgumentException>(() => maison.SegName = "Net_???");
+            Assert.Same(maison, SoftPlug.Segments.GetSegmentByName("Maison"));
+
+            NetPlug salon = new NetPlug("00B052000001", "Salon", null, NetPlugType.CPL85M, maison, true);
+            SoftPlug.NetPlugs.Add(salon);
+            NetPlug cave = new NetPlug("00B052000002", "Cave", null, NetPlugType.CPL85M, maison, true);
+            SoftPlug.NetPlugs.Add(cave);
+            Assert.ThrowsAny<Exception>(() => cave.NetPlugMacAddress = salon.NetPlugMacAddress);
+            Assert.Same(cave, SoftPlug.NetPlugs.GetNetPlugByName("Cave"));
+            Assert.Same(cave, SoftPlug.NetPlugs.GetNetPlugByMacAddr(new byte[] { 0x00, 0xB0, 0x52, 0, 0, 2 }));
+
+            Station pc = new Station("0016D3000001", "Portable", StationType.PC, null, salon, true);
+            SoftPlug.Stations.Add(pc);
+            Assert.Null(SoftPlug.Stations.Migrate2StationIp(pc, StationType.PC, null));
+            Assert.Same(pc, SoftPlug.Stations.GetStationByName("Portable"));
+
+            SoftPlug.ConfigModif = true;
+            Assert.False(new MibXml(Path.Combine(file + ".d", "SoftPlug.xml")).WriteConfig());
+            Assert.True(SoftPlug.ConfigModif);
+        }
+
         [Theory]
         [InlineData("<Global><Advanced>yes</Advanced></Global>")]
         [InlineData("<Segments><Segment><Name>S</Name><Type>HomePlug14M85M</Type><NEKa>abc</NEKa></Segment></Segments>")]

@@ -39,6 +39,8 @@ namespace Tests
             Assert.False(nek.sameKey(new HomePlugKey("HomePlug", HomePlugKeyType.HomePlug14M85M_DEK)));
             Assert.Equal("46d613e0f84a764c", nek.KeyxToString);
             Assert.Equal("46:D6:13:E0:F8:4A:76:4C", nek.KeyxToString2);
+            HomePlugKey dek = new HomePlugKey("Secret-1", HomePlugKeyType.HomePlug14M85M_DEK);
+            Assert.True(new HomePlugKey(dek.Keyx, HomePlugKeyType.HomePlug14M85M_DEK).sameKey(dek));
         }
     }
 }

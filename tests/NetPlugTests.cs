@@ -191,6 +191,12 @@ namespace Tests
                 Assert.Equal("00B052000031", np.NetPlugMacAddress.ToString());
                 Assert.Equal(w.Text("NetPlug.Type.CPL14MUSB"), Shown(w, "IhmNetPlugType"));
                 Assert.Equal("00B052000031", Shown(w, "IhmNetPlugMac"));
+
+                w.Menu("Garage", "Modifier", "NetPlug");
+                w.Type("IhmNetPlugNameTextBox", "Remise");
+                w.Ok("NetPlug");
+                Assert.Equal("Remise", np.NetPlugName);
+                Assert.Same(np, w.Node("Remise").Tag);
             }
         }
 

@@ -157,14 +157,19 @@ namespace Tests
                 resolution.SelectedIndex = resolution.FindStringExact("640 x 480");
                 w.Ok();
                 w.Menu("Borne", "Avance");
-                w.Type("IhmStationWifiSsidTextBox", "bureau");
+                // typed, as the user does
+                TextBox ssid = w.Find<TextBox>("IhmStationWifiSsidTextBox");
+                ssid.Text = "";
+                foreach (char c in "bureau-du-premier-etage")
+                    typeof(TextBox).GetMethod("WndProc", BindingFlags.Instance | BindingFlags.NonPublic)
+                        .Invoke(ssid, new object[] { System.Windows.Forms.Message.Create(ssid.Handle, 0x0102, (System.IntPtr)c, System.IntPtr.Zero) });
                 w.Ok();
                 w.MainMenu("IhmMenuEnregistrer");
 
                 Assert.False(((StationIpVideo)Sta("Camera")).StaIpCfgDhcp);
-                Assert.Equal("bureau", w.Find<Label>("IhmStationWifiSsid").Text);
+                Assert.Equal("bureau-du-premier-etage", w.Find<Label>("IhmStationWifiSsid").Text);
                 string saved = File.ReadAllText(w.ConfigFile);
-                foreach (string element in new[] { "<IpAddr>192.0.2.30</IpAddr>", "<VideoName>Garage</VideoName>", "<VideoResolution>_640X480</VideoResolution>", "<WifiSsid>bureau</WifiSsid>" })
+                foreach (string element in new[] { "<IpAddr>192.0.2.30</IpAddr>", "<VideoName>Garage</VideoName>", "<VideoResolution>_640X480</VideoResolution>", "<WifiSsid>bureau-du-premier-etage</WifiSsid>" })
                     Assert.Contains(element, saved);
             }
         }

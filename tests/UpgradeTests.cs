@@ -41,6 +41,7 @@ namespace Tests
                 np.NetPlugFirmwareVersion = null;
                 HomePlugPacket.AddDelegateIhmShowProgress(null);
 
+                Assert.True(sim.Logged("00B052000001 modules committed 10 20 80 100"));
                 Assert.True(sim.Logged("00B052000001 firmware " + Embedded));
                 Assert.True(Until(() => np.NetPlugFirmwareVersion != null, 10000));
                 Assert.Equal(Embedded, np.NetPlugFirmwareVersion);

@@ -24,6 +24,7 @@ namespace FirmwareTurbo
 				}
 				catch
 				{
+					 throw;
 				}
 				// Publishes the firmware version in a static field, so the last instance created
 				// sets it for every caller.
@@ -210,7 +211,8 @@ namespace FirmwareTurbo
 						  return 'x';
 
 					 // With no "MAC-" in the string, Substring throws ArgumentOutOfRangeException,
-					 // handled below.
+					 // and with fewer than four version fields ExtractVerNums throws
+					 // ArgumentException, both handled below.
 					 string strProperVers = VerString.Substring(VerString.IndexOf("MAC-"));
 
 					 int[] VerNums = ExtractVerNums(strProperVers);
@@ -218,7 +220,7 @@ namespace FirmwareTurbo
 
 					 return CompareVerNums(VerNums, ReqVers);
 				}
-				catch (ArgumentOutOfRangeException)
+				catch (ArgumentException)
 				{
 					 // This exact string has no version fields but counts as equal to the embedded
 					 // version.

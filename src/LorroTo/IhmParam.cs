@@ -44,18 +44,21 @@ namespace LorroTo
                 // A missing "Program" value makes GetDirectoryName return null, so SoftPlugProgDir
                 // can be null while SoftPlugDataDir is valid.
                 SoftPlugProgDir = Path.GetDirectoryName( (string)spKey.GetValue("Program") );
+                spKey.Close();
             }
             catch (Exception e)
             {
                 System.Diagnostics.Debug.WriteLine("SoftPlug DataDir or ProgDir not registered : " + e.Message);
             }
             // A data folder that is unregistered, empty or no longer on disk is replaced by the
-            // working folder, so later paths always have a base.
+            // working folder, and an unregistered program folder by the program's own, so later
+            // paths always have a base.
             if (SoftPlugDataDir == null || SoftPlugDataDir.Equals("") || !Directory.Exists(SoftPlugDataDir))
             {
                 SoftPlugDataDir = Environment.CurrentDirectory;
-                SoftPlugProgDir = @"E:\Contrats\Vendor\Vendor_Softplug\Livraison_Partner_20081008\SetupSoftPlugVendor3010\mesFichiers";
             }
+            if (SoftPlugProgDir == null)
+                SoftPlugProgDir = Path.GetDirectoryName(_assembly.Location);
             System.Diagnostics.Debug.WriteLine("SoftPlug DataDir=" + SoftPlugDataDir);
 
             Stream resourceStream;
@@ -71,7 +74,8 @@ namespace LorroTo
                     // SoftPlugLogger.Init, and leaves PathConfigName as a bare file name.
                     return;
                 }
-                doc.Load(resourceStream);
+                using (resourceStream)
+                    doc.Load(resourceStream);
             }
             catch (Exception e)
             {

@@ -340,7 +340,7 @@ namespace LorroTo
                     if (_netPlug.NetPlugPresent)
                     {
                         // un doute sur la liste des segments ?
-                        if (_netPlug.NetPlugIsSegment != _netPlug.NetPlugCfgSegment)
+                        if (_netPlug.NetPlugIsSegment != null && _netPlug.NetPlugCfgSegment != null && _netPlug.NetPlugIsSegment != _netPlug.NetPlugCfgSegment)
                             sAide.AppendFormat(mainForm.RM.GetString("NetPlug.Aide.005"), _netPlug.NetPlugIsSegment.SegName, _netPlug.NetPlugCfgSegment.SegName);
 
                         // reseau moyen ou faible
@@ -1036,9 +1036,8 @@ namespace LorroTo
                 return;
             }
 
-            // Only a type, key or MAC change counts as a modification. A name change alone falls
-            // into the error branch below and is not saved.
-            if (_macModif || _dekModif || _typeModif)
+            // A name, type, key or MAC change counts as a modification.
+            if (_macModif || _dekModif || _typeModif || _name.Equals(_netPlug.NetPlugName) == false)
             {
                 if (_typeModif)
                     _netPlug.NetPlugCfgType = _netPlugType;
@@ -1073,10 +1072,10 @@ namespace LorroTo
                 _netPlug.NetPlugConfig = true;
 
                 SoftPlug.ConfigModif = true;
-                // With automatic NEK, a root plug reactivates its whole segment, and a remote plug
-                // gets its key pushed alone. Exceptions are swallowed and the cursor is always
-                // restored.
-                if (SoftPlug.Config.NekAuto)
+                // With automatic NEK, a type, key or MAC change makes a root plug reactivate its
+                // whole segment, and a remote plug get its key pushed alone. Exceptions are
+                // swallowed and the cursor is always restored.
+                if (SoftPlug.Config.NekAuto && (_macModif || _dekModif || _typeModif))
                 {
                     System.Windows.Forms.Cursor.Current = System.Windows.Forms.Cursors.WaitCursor;
                     try
@@ -1451,9 +1450,9 @@ namespace LorroTo
             }
 
             mainForm.IhmChangeTree();
-            // After activation the edited plug is redrawn. CollerClick and ModifierNetPlug call
-            // this method with a null form, and this line still uses netPlugEnModif.
-            if (netPlugEnModif != null && netPlugEnModif != null)
+            // After activation from the panel the edited plug is redrawn. CollerClick and
+            // ModifierNetPlug call this method with a null form and show what they need themselves.
+            if (_netPlugForm != null && netPlugEnModif != null)
                 ShowNetPlug(netPlugEnModif);
         }
 

@@ -671,7 +671,7 @@ namespace LorroTo
 			this.IhmStationWifiSsidTextBox.BorderStyle = System.Windows.Forms.BorderStyle.FixedSingle;
 			this.IhmStationWifiSsidTextBox.Font = new System.Drawing.Font("Arial", 9.75F, System.Drawing.FontStyle.Bold, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
 			this.IhmStationWifiSsidTextBox.Location = new System.Drawing.Point(328, 44);
-			this.IhmStationWifiSsidTextBox.MaxLength = 15;
+			this.IhmStationWifiSsidTextBox.MaxLength = 32;
 			this.IhmStationWifiSsidTextBox.Name = "IhmStationWifiSsidTextBox";
 			this.IhmStationWifiSsidTextBox.Size = new System.Drawing.Size(264, 22);
 			this.IhmStationWifiSsidTextBox.TabIndex = 20;

@@ -126,7 +126,7 @@ namespace SoftPlugMib
 
 		/// <summary>
 		/// With raw bytes the cleartext is known only for the default keys; otherwise Key is null.
-		/// Any type other than 14M85M_NEK expects 16 bytes.
+		/// A 14M/85M NEK or DEK is 8 bytes, an AV key 16.
 		/// </summary>
 		public HomePlugKey(byte[] _keyx, HomePlugKeyType _type)
 		{
@@ -137,7 +137,7 @@ namespace SoftPlugMib
 			}
 
             int expectedBytes;
-			if (_type == HomePlugKeyType.HomePlug14M85M_NEK) {
+			if (_type == HomePlugKeyType.HomePlug14M85M_NEK || _type == HomePlugKeyType.HomePlug14M85M_DEK) {
                 expectedBytes = HomePlugKeyFields.NEK_LEN;
 				if (SelroNor.SoftPlugComp.CompareBytes(_keyx, HomePlugKeyFields.DEFAULT_KEYX)) {
 					key = HomePlugKeyFields.DEFAULT_KEY;

@@ -239,6 +239,7 @@ namespace SoftPlugMib
          catch (System.Exception e)
          {
             SoftPlugLogger.Info("WriteConfig " +  nomConfig + " : ERR " + e.Message);
+            return false;
          }
          finally
          {

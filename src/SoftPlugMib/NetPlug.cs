@@ -93,8 +93,9 @@ namespace SoftPlugMib
 
       // DEK
       HomePlugKeyType keyType = HomePlugKeyType.HomePlug14M85M_DEK;
-      // CPL200M adapters carry an AV DAK; other types get a 14M/85M DEK.
-      if (_type == NetPlugType.CPL200M) keyType = HomePlugKeyType.HomePlugAV_DAK;
+      // CPL200M adapters, and those of unknown type on a HomePlugAV segment (CPL200M below),
+      // carry an AV DAK; other types get a 14M/85M DEK.
+      if (_type == NetPlugType.CPL200M || (_type == NetPlugType.UNKNOWN && _segment != null && _segment.SegType == SegmentType.HomePlugAV)) keyType = HomePlugKeyType.HomePlugAV_DAK;
       HomePlugKey newDEK = null;
       if (_DEK != null && _DEK.Equals("") == false)
       {
@@ -163,7 +164,10 @@ namespace SoftPlugMib
           try
           {
             // The collection is keyed by MAC, so the item is removed and re-added to rebuild its
-            // key; assigning the field alone would leave a stale key.
+            // key; assigning the field alone would leave a stale key. A MAC already held by
+            // another adapter is refused before anything changes.
+            if (SoftPlug.NetPlugs.GetNetPlugByMacAddr(value.GetAddressBytes()) != null)
+              throw new ArgumentException("Duplicate NetPlug macAddr : " + value);
             SoftPlug.NetPlugs.Remove(this); macAddr = value; SoftPlug.NetPlugs.Add(this);
           }
           catch (Exception e) { throw new Exception("NetPlug: Changement adresse MAC de " + value.ToString(), e); }

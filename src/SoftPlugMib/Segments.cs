@@ -162,8 +162,12 @@ namespace SoftPlugMib
 			}
 			set {
 				// Because the collection key is the name, the segment is removed and re-added
-				// around the change. Renaming also marks the segment as configured.
+				// around the change, once the new name is known to be free. Renaming also marks
+				// the segment as configured.
 				if (! (this.name.Equals(value))) {
+					if (SoftPlug.Segments.GetSegmentByName(value) != null) {
+						throw new ArgumentException("Duplicate name : " + value);
+					}
 					// remove the old name of cache
 					SoftPlug.Segments.Remove(this);
 					// set the new name
@@ -194,7 +198,7 @@ namespace SoftPlugMib
 			}
 			set {
 				// A null value is ignored. An accepted new key marks the segment as configured.
-				if ((value != null) && ((this.NEK == null) || (this.NEK.Keyx.Equals(value.Keyx) == false)) ) {
+				if ((value != null) && ((this.NEK == null) || (SelroNor.SoftPlugComp.CompareBytes(this.NEK.Keyx, value.Keyx) == false)) ) {
 					this.config = true;
 					this.NEK = value;
 				}

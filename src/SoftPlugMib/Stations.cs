@@ -127,7 +127,7 @@ namespace SoftPlugMib
 		public StationIp Migrate2StationIp (Station _station, StationType _type, System.Net.IPAddress _ipAddr)
 		{
 			// The old station is removed first so the new one can be added under the same MAC key.
-			// If a later step fails, the old station is not put back.
+			// If a later step fails, the old station is put back.
 			SoftPlug.Stations.Remove (_station);
 			SoftPlug.TreeModif.NetPlugs = true;
 			SoftPlug.TreeModif.Stations = true;
@@ -166,6 +166,7 @@ namespace SoftPlugMib
 				SelroNor.SoftPlugLogger.Info ("Migrate2StationIp station=" + _station + " newType=" + _type + " ??");
 			}
 
+			SoftPlug.Stations.Add (_station);
 			return null;
 		}
 	}

@@ -181,9 +181,9 @@ namespace SoftPlugNetIf
                     if (!dev.PcapOpened)
                     {
                         SoftPlugLogger.Info("NetIfSendPacket: Pcap est fermé pour le device " + dev.PcapDescription);
-                        // Reopened with the default arguments, not the false/20 used at startup,
-                        // and without the filter being set again.
-                        dev.PcapOpen();
+                        // Reopened as at startup, with the same filter.
+                        dev.PcapOpen(false, 20);
+                        dev.PcapSetFilter("ether proto 0x887b or 0x88e1 or 0x806");
                     }
                     if (dev.PcapOpened)
                     {
@@ -211,7 +211,8 @@ namespace SoftPlugNetIf
                     if (!dev.PcapOpened)
                     {
                         SoftPlugLogger.Info("NetIfGetNextpacket: Pcap est fermé pour le device " + dev.PcapDescription);
-                        dev.PcapOpen();
+                        dev.PcapOpen(false, 20);
+                        dev.PcapSetFilter("ether proto 0x887b or 0x88e1 or 0x806");
                     }
                     if (dev.PcapOpened)
                     {

@@ -52,12 +52,13 @@ namespace SoftPlugScrut
                                 try
                                 {
                                     hostaddr = Dns.GetHostEntry(station.StaIpAddrDyn);
-                                    // On a failed lookup the host name stays null, so the same
-                                    // station is tried again on the next pass.
                                     station.StaHostname = hostaddr.HostName;
                                 }
                                 catch
                                 {
+                                    // On a failed lookup the address stands for the host name, so
+                                    // the next pass goes on to the next station.
+                                    station.StaHostname = station.StaIpAddrDyn.ToString();
                                 }
                                 Debug.WriteLine("ScrutIp2Hostname ip=" + station.StaIpAddrDyn.ToString() + " Host="+station.StaHostname);
                                 // At most one lookup per second, which keeps slow DNS calls from

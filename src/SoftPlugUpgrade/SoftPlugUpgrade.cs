@@ -142,7 +142,8 @@ namespace SoftPlugUpgrade
 	                    if((newVersionMajor<SoftPlugVersion.Major) ||
 	                       ((newVersionMajor==SoftPlugVersion.Major) &&
 	                        ((newVersionMinor<SoftPlugVersion.Minor) ||
-	                         ((newVersionMinor==SoftPlugVersion.Minor) && (newVersionBuild<=SoftPlugVersion.Build)))))
+	                         ((newVersionMinor==SoftPlugVersion.Minor) && ((newVersionBuild<SoftPlugVersion.Build) ||
+	                          ((newVersionBuild==SoftPlugVersion.Build) && (newVersionRevision<=Math.Max(SoftPlugVersion.Revision, 0))))))))
 	                    	continue;	// déjà à jour
 	                    try
 	                    {

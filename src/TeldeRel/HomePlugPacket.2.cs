@@ -338,6 +338,7 @@ namespace TeldeRel
             // _moduleIDS is written as one 4-byte big-endian field. The value is passed through
             // exactly as given.
             HexEncoding.SetByte4FromIntMSB(packet, MMEoffset + LoaderCommitModulesFields.REQ_MODULE_IDS_POS, _moduleIDS);
+            offset += LoaderCommitModulesFields.REQ_LEN;
 
             try
             {

@@ -417,7 +417,7 @@ namespace TeldeRel
 							{
 								// Any failure while building a station stops decoding of the
 								// remaining hosts and tables.
-								SoftPlugLogger.Info("DecodeBridgingCharacteristics: Remote NetPlug=" + _da + " Station=" + _hostH1 + " ERR=" + _e.Message);
+								SoftPlugLogger.Info("DecodeBridgingCharacteristics: Remote NetPlug=" + HexEncoding.ToString(_da) + " Station=" + HexEncoding.ToString(_hostH1) + " ERR=" + _e.Message);
 								return false;
 							}
 						}

@@ -162,8 +162,10 @@ namespace TeldeRel
             // This is reset before the commit so that a later nonzero value can only come from
             // this commit's answer.
             lastCommitModulesStatusLength = 0;
-            // The module IDs are combined with a bitwise OR, so each ID must be a distinct bit.
-            if (!SendCommitModules(upgradeMacAddr, MME10_MODULEID.MACIMAGE | MME10_MODULEID.MACPARAM | MME10_MODULEID.MACID))
+            // The module IDs are combined with a bitwise OR, so each ID must be a distinct bit. The
+            // options are committed when they were written above.
+            if (!SendCommitModules(upgradeMacAddr, MME10_MODULEID.MACIMAGE | MME10_MODULEID.MACPARAM | MME10_MODULEID.MACID
+                                   | (_MACConfLen > CFGBLOCK.MACOPTION_OFFSET ? MME10_MODULEID.MACOPTION : 0)))
                 return false;
             // The 6 s pause gives the commit time to finish before its status is read.
             Thread.Sleep(6000);

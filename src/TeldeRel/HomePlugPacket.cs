@@ -250,15 +250,13 @@ namespace TeldeRel
                 return true;
             }
 
-            // The status is stored before the source is checked, so a reply from another adapter
-            // still updates it while being flagged as an error.
-            lastCommitModulesStatus = data[dataOffset + LoaderCommitModulesFields.RSP_STATUS_POS];
-
             if (!CheckMacAddr(SrcMacAddr))
             {
                 erreur = true;
                 return true;
             }
+
+            lastCommitModulesStatus = data[dataOffset + LoaderCommitModulesFields.RSP_STATUS_POS];
 
             lastCommitModulesStatusLength = LoaderCommitModulesFields.RSP_STATUS_LEN;
             SoftPlugLogger.Info("DecodeLoaderCommitModules Status=" + lastCommitModulesStatus);

@@ -13,8 +13,9 @@
 //    A NEK taken is confirmed from that adapter.
 //  - Firmware upgrade: reset to the secondary loader puts an adapter in its loader, which answers
 //    as 00:04:87:FE:11:01: its version, NVM reads (the MAC identity at 0x17C00 is made from the
-//    adapter's MAC and keys), NVM and module writes, commit and reset. After a commit the
-//    firmware is the text at the start of the MAC image module; a reset then leaves the loader.
+//    adapter's MAC and keys), NVM and module writes, commit of the modules the request names
+//    (each a line: the module IDs committed) and reset. After a commit naming the MAC image
+//    module the firmware is the text at its start; a reset then leaves the loader.
 using System;
 using System.Collections.Generic;
 using System.Net.NetworkInformation;
@@ -430,10 +431,14 @@ namespace PlugSim
                     Array.Copy(_f, d + 10, m, offset, len);
                     LoaderReply(_a, _host, mid, Cat(0, Bytes(_f, d, 8), Be((uint)m.Length, 4)));
                     break;
-                case 130:   // commit: the MAC image module carries the firmware version
+                case 130:   // commit of the written modules whose bits the mask holds
+                    uint mask = Be(_f, d, 4);
                     _a.Hp.Committed = true;
+                    List<uint> ids = new List<uint>(_a.Hp.Modules.Keys).FindAll(k => (k & mask) != 0);
+                    ids.Sort();
+                    Log(_a.Mac + " modules committed " + string.Join(" ", ids.ConvertAll(k => k.ToString("X"))));
                     byte[] image;
-                    if (_a.Hp.Modules.TryGetValue(MacImageModule, out image))
+                    if ((mask & MacImageModule) != 0 && _a.Hp.Modules.TryGetValue(MacImageModule, out image))
                     {
                         int end = Array.IndexOf(image, (byte)0);
                         _a.Firmware = Encoding.ASCII.GetString(image, 0, end < 0 ? image.Length : end);
