@@ -26,6 +26,10 @@ namespace SoftPlugNetIf
         /// list, so its order gives DevIndex.
         /// </summary>
         private static PcapDeviceList usedPcapDevices;
+        /// <summary>
+        /// Our Ethernet types and ARP (0x806): the filter of every device opened.
+        /// </summary>
+        private const String filter = "ether proto 0x887b or 0x88e1 or 0x806";
 
         /// <summary>
         /// Initialisation du plugin NetIf
@@ -133,7 +137,6 @@ namespace SoftPlugNetIf
 
                 // Here we set the filter by calling dev.PcapSetFilter.  The string 'filter' is matched against the packets.
                 // We want to accept packets of our Ethernet types, and arp packets (0x806)
-                String filter = "ether proto 0x887b or 0x88e1 or 0x806";
                 // The filter applies per device, so only these three Ethernet types ever reach
                 // NetIfGetNextPacket.
                 dev.PcapSetFilter(filter);
@@ -183,7 +186,7 @@ namespace SoftPlugNetIf
                         SoftPlugLogger.Info("NetIfSendPacket: Pcap est fermé pour le device " + dev.PcapDescription);
                         // Reopened as at startup, with the same filter.
                         dev.PcapOpen(false, 20);
-                        dev.PcapSetFilter("ether proto 0x887b or 0x88e1 or 0x806");
+                        dev.PcapSetFilter(filter);
                     }
                     if (dev.PcapOpened)
                     {
@@ -212,7 +215,7 @@ namespace SoftPlugNetIf
                     {
                         SoftPlugLogger.Info("NetIfGetNextpacket: Pcap est fermé pour le device " + dev.PcapDescription);
                         dev.PcapOpen(false, 20);
-                        dev.PcapSetFilter("ether proto 0x887b or 0x88e1 or 0x806");
+                        dev.PcapSetFilter(filter);
                     }
                     if (dev.PcapOpened)
                     {
