@@ -18,7 +18,6 @@ namespace TeldeRel
             int minrsp;
             int minlen;
             byte nadd;
-            byte[] MacAddr;
             NetPlug root;
             NetPlug pNpl;
 
@@ -46,8 +45,7 @@ namespace TeldeRel
                 return true;
             }
 
-            MacAddr = SrcMacAddr;
-            root = SoftPlug.NetPlugs.GetNetPlugByMacAddr(MacAddr);
+            root = SoftPlug.NetPlugs.GetNetPlugByMacAddr(SrcMacAddr);
             // Only replies from a known root adapter are used; anything else is dropped without
             // counting an error.
             if (root == null) return true;
@@ -116,7 +114,7 @@ namespace TeldeRel
         public static bool SendGetLocalBridgeV1_6(System.Net.NetworkInformation.PhysicalAddress _macAddr)
         {
             byte[] buff = new byte[64];
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
             byte mel = 0;
             int oper_len = 0;
             int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
@@ -132,7 +130,7 @@ namespace TeldeRel
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
             // The message id is the request direction value plus this request's offset; both
             // writes go to the same byte, so they must stay in this order.
-            buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] += 39;
+            buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] += (byte)HomePlugMID.GetLocalBridgeTable;
             // Data length is written big-endian: high byte first, then low byte.
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MSGDATALENGTH_POS] = (byte)(oper_len / 256);
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MSGDATALENGTH_POS + 1] = (byte)(oper_len % 256);
@@ -140,15 +138,15 @@ namespace TeldeRel
 
             /* Homeplug part */
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x02;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecific;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mel;
             // Frame length is the MAC header plus MME header, vendor header, operation bytes and
             // the two-byte length field.
-            offsetE1addr += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len + HomePlugFields.HOMEPLUG_MSGDATALENGTH_LEN;
+            hpPacketLength += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len + HomePlugFields.HOMEPLUG_MSGDATALENGTH_LEN;
 
             try
             {
-                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {
@@ -173,7 +171,6 @@ namespace TeldeRel
             int minlen;
             byte ndev;
             byte nrem;
-            byte[] MacAddr;
             NetPlug root;
 
             offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_LEN + HomePlugFields.HOMEPLUG_MSGDATA_POS;
@@ -199,8 +196,7 @@ namespace TeldeRel
                 return true;
             }
 
-            MacAddr = SrcMacAddr;
-            root = SoftPlug.NetPlugs.GetNetPlugByMacAddr(MacAddr);
+            root = SoftPlug.NetPlugs.GetNetPlugByMacAddr(SrcMacAddr);
             if (root == null) return true;
             int devadd = offsetVSByte + TeldeRel.HomePlugPacket.GetRemoteBridgeFieldsV1_6.DEV1_POS;
             int indnp;
@@ -271,7 +267,7 @@ namespace TeldeRel
         public static bool SendGetRemoteBridgeV1_6(System.Net.NetworkInformation.PhysicalAddress _macAddr)
         {
             byte[] buff = new byte[64];
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
             byte mel = 0;
             int oper_len = 0;
             int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
@@ -285,20 +281,20 @@ namespace TeldeRel
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MMEOUI_POS + 1] = HomePlugFields.HOMEPLUG_MMEOUI[1];
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MMEOUI_POS + 2] = HomePlugFields.HOMEPLUG_MMEOUI[2];
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
-            buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] += 66;
+            buff[offsetVSByte + HomePlugFields.HOMEPLUG_MID_POS] += (byte)HomePlugMID.GetRemoteBridgeTable;
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MSGDATALENGTH_POS] = (byte)(oper_len / 256);
             buff[offsetVSByte + HomePlugFields.HOMEPLUG_MSGDATALENGTH_POS + 1] = (byte)(oper_len % 256);
             mel += (byte)(HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN);
 
             /* Homeplug part */
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x02;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecific;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mel;
-            offsetE1addr += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len + HomePlugFields.HOMEPLUG_MSGDATALENGTH_LEN;
+            hpPacketLength += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len + HomePlugFields.HOMEPLUG_MSGDATALENGTH_LEN;
 
             try
             {
-                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {
@@ -377,28 +373,28 @@ namespace TeldeRel
         public static bool SendReadNekMemoryV1_5(System.Net.NetworkInformation.PhysicalAddress _macAddr)
         {
             byte[] buff = new byte[64];
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
             byte mel = 0;
             int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
             /* Vendor Specific Part */
-            buff[offsetVSByte + HomePlugPacket.ReadNekFieldsV1_5.MID_POS] = 101;
+            buff[offsetVSByte + HomePlugPacket.ReadNekFieldsV1_5.MID_POS] = (byte)HomePlugMID.ReadMemory;
             Array.Copy(HomePlugPacket.ReadNekFieldsV1_5.NEK_OFFSET, 0, buff, offsetVSByte + HomePlugPacket.ReadNekFieldsV1_5.MEMADDR_POS, (int)HomePlugPacket.ReadNekFieldsV1_5.MEMADDR_LEN);
             buff[offsetVSByte + HomePlugPacket.ReadNekFieldsV1_5.MEMREAD_LENGTH_POS] =
-                (byte)HomePlugPacket.ReadNekFieldsV1_5.NEK_LEN;
-            mel += (byte)HomePlugPacket.ReadNekFieldsV1_5.MME_REQ_LEN;
+                HomePlugPacket.ReadNekFieldsV1_5.NEK_LEN;
+            mel += HomePlugPacket.ReadNekFieldsV1_5.MME_REQ_LEN;
 
             /* Homeplug part */
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x12;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mel;
             // This request carries no separate data length field, so the frame ends after the MME
             // bytes.
-            offsetE1addr += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel;
+            hpPacketLength += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel;
 
             try
             {
-                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {
@@ -414,7 +410,7 @@ namespace TeldeRel
         public static bool SendReadNekMemoryV1_6(System.Net.NetworkInformation.PhysicalAddress _macAddr)
         {
             byte[] buff = new byte[64];
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN;
             byte mel = 0;
             int oper_len = 0;
             int offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
@@ -432,17 +428,17 @@ namespace TeldeRel
             oper_len += HomePlugPacket.BootRomFieldsV1_6.READ_REQ_LEN + HomePlugPacket.BootRomFieldsV1_6.MSGLENGTH_LEN;
 
 
-            buff[offsetVSByte + HomePlugPacket.BootRomFieldsV1_6.MID_POS] = 0x80;
+            buff[offsetVSByte + HomePlugPacket.BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderGetModuleData;
             mel = HomePlugPacket.BootRomFieldsV1_6.MME_LEN;
 
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x10;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mel;
-            offsetE1addr += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len;
+            hpPacketLength += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mel + oper_len;
 
             try
             {
-                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_macAddr.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
                 SoftPlugLogger.Info("SendReadNekMemoryV1_6 : macAddr=" + _macAddr);
             }
             catch (Exception ex)
@@ -460,7 +456,6 @@ namespace TeldeRel
 
         public bool DecodeConfirmNetworkEncryptionKey()
         {
-            byte[] MacAddr;
             NetPlug nep;
 
             // A confirmation must carry no MME payload; anything else is counted as incoherent and
@@ -470,8 +465,7 @@ namespace TeldeRel
                 PacketIncoherent++;
                 return true;
             }
-            MacAddr = SrcMacAddr;
-            nep = SoftPlug.NetPlugs.GetNetPlugByMacAddr(MacAddr);
+            nep = SoftPlug.NetPlugs.GetNetPlugByMacAddr(SrcMacAddr);
             if (nep == null) return true;
             nep.NetPlugActive = true;
             nep.Touch();
@@ -486,20 +480,20 @@ namespace TeldeRel
         {
             byte[] buff = new byte[64];
             int offsetVSByte;
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN + 17;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetNetworkEncryption14MFields.REQ_2MME_LEN;
 
             offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x02;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x04;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = 0x09;
-            buff[offsetVSByte] = 0x01;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetNetworkEncryption14MFields.REQ_MELEN1;
+            buff[offsetVSByte] = SetNetworkEncryption14MFields.REQ_EKS_NEK;
             // The first 8 bytes of the segment key are copied after the leading flag byte.
-            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + 1, 8);
-            buff[offsetVSByte + 9] = 0x1f;
-            buff[offsetVSByte + 10] = 0x03;
-            buff[offsetVSByte + 11] = 0x58;
-            buff[offsetVSByte + 12] = 0x86;
-            buff[offsetVSByte + 13] = 0x01;
+            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + SetNetworkEncryption14MFields.REQ_NEK_POS, SetNetworkEncryption14MFields.REQ_NEK_LEN);
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_MEHDR2_POS] = (byte)HomePlugMETYPE.SetTransmitCharacteristics;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_MELEN2_POS] = SetNetworkEncryption14MFields.REQ_MELEN2;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_SET0_POS] = SetNetworkEncryption14MFields.REQ_SET0;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_SET1_POS] = SetNetworkEncryption14MFields.REQ_SET1_SAVE;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_TEKS_POS] = SetNetworkEncryption14MFields.REQ_TXEKS_NEK;
             System.Diagnostics.Debug.WriteLine("SendSetLocalNetworkEncryptionKey14M netplug=" + _netPlug.NetPlugMacAddress.ToString());
             byte[] saddr = _netPlug.NetPlugMacAddress.GetAddressBytes();
             // Adapters configured as CPL14MUSB are addressed by broadcast instead of their own
@@ -507,7 +501,7 @@ namespace TeldeRel
             if (_netPlug.NetPlugCfgType == NetPlugType.CPL14MUSB) saddr = NetPacketFields.MAC_BROADCAST.GetAddressBytes();
             try
             {
-                NetIf.NetIfSendPacket(saddr, HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(saddr, HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {
@@ -555,22 +549,22 @@ namespace TeldeRel
         {
             byte[] buff = new byte[64];
             int offsetVSByte;
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN + 17;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetNetworkEncryption14MFields.REQ_2MME_LEN;
 
             offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x02;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x04;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = 0x09;
-            buff[offsetVSByte] = 0x00;
-            Array.Copy(_dek.Keyx, 0, buff, offsetVSByte + 1, 8);
-            buff[offsetVSByte + 9] = 0x1f;
-            buff[offsetVSByte + 10] = 0x03;
-            buff[offsetVSByte + 11] = 0x58;
-            buff[offsetVSByte + 12] = 0x87;
-            buff[offsetVSByte + 13] = 0x00;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetNetworkEncryption14MFields.REQ_MELEN1;
+            buff[offsetVSByte] = SetNetworkEncryption14MFields.REQ_EKS_DEK;
+            Array.Copy(_dek.Keyx, 0, buff, offsetVSByte + SetNetworkEncryption14MFields.REQ_NEK_POS, SetNetworkEncryption14MFields.REQ_NEK_LEN);
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_MEHDR2_POS] = (byte)HomePlugMETYPE.SetTransmitCharacteristics;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_MELEN2_POS] = SetNetworkEncryption14MFields.REQ_MELEN2;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_SET0_POS] = SetNetworkEncryption14MFields.REQ_SET0;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_SET1_POS] = SetNetworkEncryption14MFields.REQ_SET1_NOSAVE;
+            buff[offsetVSByte + SetNetworkEncryption14MFields.REQ_TEKS_POS] = SetNetworkEncryption14MFields.REQ_TXEKS_DEK;
             try
             {
-                NetIf.NetIfSendPacket(_rootNetPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_rootNetPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {
@@ -587,17 +581,17 @@ namespace TeldeRel
         {
             byte[] buff = new byte[64];
             int offsetVSByte;
-            int offsetE1addr = HomePlugFields.HOMEPLUG_MACHEADER_LEN + 12;
+            int hpPacketLength = HomePlugFields.HOMEPLUG_MACHEADER_LEN + SetNetworkEncryption14MFields.REQ_1MME_LEN;
 
             offsetVSByte = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
             buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 0x01;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x04;
-            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = 0x09;
-            buff[offsetVSByte] = 0x01;
-            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + 1, 8);
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetNetworkEncryptionKey;
+            buff[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = SetNetworkEncryption14MFields.REQ_MELEN1;
+            buff[offsetVSByte] = SetNetworkEncryption14MFields.REQ_EKS_NEK;
+            Array.Copy(_netPlug.NetPlugSegment.SegNEK.Keyx, 0, buff, offsetVSByte + SetNetworkEncryption14MFields.REQ_NEK_POS, SetNetworkEncryption14MFields.REQ_NEK_LEN);
             try
             {
-                NetIf.NetIfSendPacket(_netPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, offsetE1addr);
+                NetIf.NetIfSendPacket(_netPlug.NetPlugMacAddress.GetAddressBytes(), HomePlugFields.HOMEPLUG_MTYPE, buff, hpPacketLength);
             }
             catch (Exception ex)
             {

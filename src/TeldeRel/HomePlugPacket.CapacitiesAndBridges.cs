@@ -29,10 +29,9 @@ namespace TeldeRel
 		public bool DecodeIntellonGetChannelCapacitiesResponse()
 		{
 			// Get the NetPlug
-			byte[] srcMacAddr = this.SrcMacAddr;
 			// Only replies whose source is a known root NetPlug are used. A NetPlug that is
 			// unknown or not root is ignored, and the call still reports success.
-			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMacAddr);
+			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(this.SrcMacAddr);
 			if ((np == null) || (np.NetPlugIsRoot == false))
 			{
 				// the netPlug may be declared as a crosser
@@ -229,7 +228,7 @@ namespace TeldeRel
             buf[MMoffset + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
             // The MID is the request direction value plus 24. The request code is added onto the
             // direction base, so the line above must run first.
-            buf[MMoffset + HomePlugFields.HOMEPLUG_MID_POS] += 24;
+            buf[MMoffset + HomePlugFields.HOMEPLUG_MID_POS] += (byte)HomePlugMID.GetChannelCapacities;
             //Direction flag
 			buf[MMoffset + GetChannelCapacitiesFields.DIRECTION_FLAG_POS] = (byte)(_txCapacities ? GetChannelCapacitiesFields.DIRECTION_FLAG_TX : GetChannelCapacitiesFields.DIRECTION_FLAG_RX);
 
@@ -238,7 +237,7 @@ namespace TeldeRel
 			
 			// update MMHeader : MCTRL, MEHDR and MELEN
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 2;
+			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecific;
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = _MMElength;
 
 			// Add header length
@@ -299,8 +298,7 @@ namespace TeldeRel
 			}
 
 			// Get the NetPlug
-			byte[] srcMacAddr = this.SrcMacAddr;
-			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMacAddr);
+			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(this.SrcMacAddr);
 			if (np == null)
 			{
 				return true;
@@ -450,8 +448,7 @@ namespace TeldeRel
 			}
 
 			// Get the NetPlug
-			byte[] srcMacAddr = this.SrcMacAddr;
-			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMacAddr);
+			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(this.SrcMacAddr);
 			if (np == null)
 			{
 				return true;
@@ -573,7 +570,7 @@ namespace TeldeRel
 
 			// update MMHeader : MCTRL, MEHDR and MELEN
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 30;
+			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BridgingCharacteristics;
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)_MMElength;
 
 			// Add MME length
@@ -624,8 +621,7 @@ namespace TeldeRel
 				return true;
 			}
 			// Get the NetPlug
-			byte[] srcMacAddr = this.SrcMacAddr;
-			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMacAddr);
+			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(this.SrcMacAddr);
 			if (np == null)
 			{
 				return true;
@@ -728,12 +724,12 @@ namespace TeldeRel
 			int MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
 			//MM ID
-			buf[MMEoffset + GetLocalBridgeFieldsV1_5.MID_POS] = 39;
+			buf[MMEoffset + GetLocalBridgeFieldsV1_5.MID_POS] = (byte)HomePlugMID.GetLocalBridgeTable;
 			_MMElength += GetLocalBridgeFieldsV1_5.MID_LEN;
 		
 			// update MMHeader : MCTRL, MEHDR and MELEN
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 18;
+			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)_MMElength;
 
 			// Add header length
@@ -778,8 +774,7 @@ namespace TeldeRel
 				return true;
 			}
 			// Get the NetPlug
-			byte[] srcMacAddr = this.SrcMacAddr;
-			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMacAddr);
+			NetPlug np = SoftPlug.NetPlugs.GetNetPlugByMacAddr(this.SrcMacAddr);
 			if (np == null)
 			{
 				return true;
@@ -890,12 +885,12 @@ namespace TeldeRel
 			int MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
 			//MM ID
-			buf[MMEoffset + GetLocalBridgeFieldsV1_5.MID_POS] = 66;
+			buf[MMEoffset + GetLocalBridgeFieldsV1_5.MID_POS] = (byte)HomePlugMID.GetRemoteBridgeTable;
 			_MMElength += GetRemoteBridgeFieldsV1_5.MID_LEN;
 		
 			// update MMHeader : MCTRL, MEHDR and MELEN
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 18;
+			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
 			buf[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)_MMElength;
 
 			// Add header length

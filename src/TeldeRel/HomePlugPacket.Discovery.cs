@@ -53,7 +53,7 @@ namespace TeldeRel {
             // the reply is counted as incoherent, and the 0x0102 default is never stored.
             if ((data[offset + GetDevDescrFields.PROTOCOL_VERSION_POS + 0] == GetDevDescrFields.PROTOCOL_VERSION_ID[0])
               &&(data[offset + GetDevDescrFields.PROTOCOL_VERSION_POS + 1] == GetDevDescrFields.PROTOCOL_VERSION_ID[1]))
-                NPVersion = (int)((data[offset + GetDevDescrFields.PROTOCOL_VERSION_MAJOR_POS]*256) +
+                NPVersion = ((data[offset + GetDevDescrFields.PROTOCOL_VERSION_MAJOR_POS]*256) +
                                     data[offset + GetDevDescrFields.PROTOCOL_VERSION_MINOR_POS]);
 
             else
@@ -179,14 +179,14 @@ namespace TeldeRel {
             pkt[offset + HomePlugFields.HOMEPLUG_MMEOUI_POS + 2] = HomePlugFields.HOMEPLUG_MMEOUI[2];
             pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
             // The MID byte is the request-direction value plus 16.
-            pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] += 16;
+            pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] += (byte)HomePlugMID.GetDeviceDescription;
             mmeLen += (byte)(HomePlugFields.HOMEPLUG_MMEOUI_LEN + HomePlugFields.HOMEPLUG_MID_LEN);
 
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
             // The entry type byte 2 is shared with the extended channel request below. The two
             // requests differ only in their MID and service data.
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 2;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecific;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mmeLen;
             // The sent length is the MAC header plus the MME header plus the OUI and MID bytes
             // counted in mmeLen.
@@ -335,13 +335,13 @@ namespace TeldeRel {
             byte mmeLen = 0;
             int offset = HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MMENTRY_POS;
             // The request carries only its MID byte, so mmeLen is 1.
-            pkt[offset + GetNEKV1_6Fields.MID_POS] = 33;
+            pkt[offset + GetNEKV1_6Fields.MID_POS] = (byte)HomePlugMID.GetNetworkEncryptionKey;
             mmeLen += 1;
 
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
             // The entry type byte 18 selects the NEK request.
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 18;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mmeLen;
             pktLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mmeLen;
             //
@@ -505,7 +505,7 @@ namespace TeldeRel {
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
             // The entry type byte 26 selects the network statistics request.
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 26;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.NetworkStatistics;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)mmeLen;
             pktLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mmeLen;
             //
@@ -633,7 +633,7 @@ namespace TeldeRel {
             int mmeLen = 0;
             // This request has no MME data, so MELEN is 0 and the packet is only the two headers.
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 7;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.ParametersAndStatisticsRequest;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)mmeLen;
             pktLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mmeLen;
             //
@@ -785,7 +785,7 @@ namespace TeldeRel {
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
             // The entry type byte 25 selects the local parameters request.
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 25;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.SetLocalParameters;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = (byte)mmeLen;
             pktLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + mmeLen;
             //
@@ -866,7 +866,7 @@ namespace TeldeRel {
             pkt[offset + HomePlugFields.HOMEPLUG_MMEOUI_POS + 2] = HomePlugFields.HOMEPLUG_MMEOUI[2];
             pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] = HomePlugFields.HOMEPLUG_DIRECTION_REQUEST;
             // The MID byte is the request-direction value plus 25.
-            pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] += 25;
+            pkt[offset + HomePlugFields.HOMEPLUG_MID_POS] += (byte)HomePlugMID.GetExtendedChannelCharacteristics;
 
 
             // Write the Data Length (Service Data Length Field) in the packet
@@ -882,7 +882,7 @@ namespace TeldeRel {
 
             // Build the MM Type Header
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 2;
+            pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecific;
             pkt[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = mmeLen;
             // The total is the MAC header, the MME header, the OUI and MID, the service data and
             // its 2-byte length field.

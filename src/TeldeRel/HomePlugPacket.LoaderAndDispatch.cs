@@ -57,7 +57,7 @@ namespace TeldeRel
             // MME header bytes sit at fixed positions in the zero-initialised buffer. Fields left
             // unset go out as 0.
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
-            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16; /* MEHDR = 16 for Intellon */
+            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom; /* MEHDR = 16 for Intellon */
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
             offset += HomePlugFields.HOMEPLUG_MACHEADER_LEN; /* MAC header is 14 Bytes */
 
@@ -68,10 +68,10 @@ namespace TeldeRel
 
             // The direction bits of the MID byte are left at zero, which marks the frame as a
             // request.
-            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = 9; /* MID = 0 (request) & 9 (read Memory) */
+            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderReadMemory; /* MID = 0 (request) & 9 (read Memory) */
             // The declared message length covers the fixed request fields plus the requested data
             // width. It is written as 2 bytes, most significant byte first.
-            HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, (uint)(LoaderReadMemoryFields.REQ_LEN + _dataLen));
+            HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, LoaderReadMemoryFields.REQ_LEN + _dataLen);
             offset += BootRomFieldsV1_6.HEADER_LEN;
 
             /* ---------------------- */
@@ -126,7 +126,7 @@ namespace TeldeRel
             uint MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
-            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16; /* MEHDR = 16 for Intellon */
+            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom; /* MEHDR = 16 for Intellon */
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
             offset += HomePlugFields.HOMEPLUG_MACHEADER_LEN; /* MAC header is 14 Bytes */
 
@@ -137,7 +137,7 @@ namespace TeldeRel
 
             // The MID byte carries only the message code. Its direction bits stay zero, so the
             // frame is a request.
-            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = 142; /* MID = 0 (request) & 0x8e (set Nvm parameters) */
+            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderSetNvmParameters; /* MID = 0 (request) & 0x8e (set Nvm parameters) */
             HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, LoaderSetNvmParametersFields.REQ_LEN);
             offset += BootRomFieldsV1_6.HEADER_LEN;
 
@@ -189,7 +189,7 @@ namespace TeldeRel
             uint MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
-            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16; /* MEHDR = 16 for Intellon */
+            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom; /* MEHDR = 16 for Intellon */
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
             offset += HomePlugFields.HOMEPLUG_MACHEADER_LEN; /* MAC header is 14 Bytes */
 
@@ -198,7 +198,7 @@ namespace TeldeRel
             /* ---------------------- */
             MMEoffset += HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
-            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = 140; /* MID = 0 (request) & 0x8c (erase NVM sectors) */
+            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderEraseNvmSectors; /* MID = 0 (request) & 0x8c (erase NVM sectors) */
             HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, LoaderEraseNvmSectorsFields.REQ_LEN);
             offset += BootRomFieldsV1_6.HEADER_LEN;
 
@@ -254,7 +254,7 @@ namespace TeldeRel
             uint MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
-            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16; /* MEHDR = 16 for Intellon */
+            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom; /* MEHDR = 16 for Intellon */
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
             offset += HomePlugFields.HOMEPLUG_MACHEADER_LEN; /* MAC header is 14 Bytes */
 
@@ -263,10 +263,10 @@ namespace TeldeRel
             /* ---------------------- */
             MMEoffset += HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
-            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = 129; /* MID = 0 (request) & 0x81 (set module data) */
+            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderSetModuleData; /* MID = 0 (request) & 0x81 (set module data) */
             // The declared length is the fixed request part plus the data carried. It must match
             // the bytes actually copied below.
-            HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, (uint)(LoaderSetModuleDataFields.REQ_MIN_LEN + _dataLen));
+            HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, LoaderSetModuleDataFields.REQ_MIN_LEN + _dataLen);
             offset += BootRomFieldsV1_6.HEADER_LEN;
 
             /* ---------------------- */
@@ -317,7 +317,7 @@ namespace TeldeRel
             uint MMEoffset = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
-            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16; /* MEHDR = 16 for Intellon */
+            packet[MMEoffset + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom; /* MEHDR = 16 for Intellon */
             packet[MMEoffset + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
             offset += HomePlugFields.HOMEPLUG_MACHEADER_LEN; /* MAC header is 14 Bytes */
 
@@ -326,7 +326,7 @@ namespace TeldeRel
             /* ---------------------- */
             MMEoffset += HomePlugFields.HOMEPLUG_MMENTRY_POS;
 
-            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = 130; /* MID as request and 130 (commit modules) */
+            packet[MMEoffset + BootRomFieldsV1_6.MID_POS] = (byte)HomePlugMID.LoaderCommitModules; /* MID as request and 130 (commit modules) */
             HexEncoding.SetByte2FromIntMSB(packet, MMEoffset + BootRomFieldsV1_6.MSGLENGTH_POS, LoaderCommitModulesFields.REQ_LEN);
             offset += BootRomFieldsV1_6.HEADER_LEN;
 
@@ -388,10 +388,9 @@ namespace TeldeRel
                 return true;
             }
 
-            byte[] srcMac = SrcMacAddr;
             // Responses from unknown adapters are ignored, and so are responses from non-root
             // adapters.
-            NetPlug netPlug = SoftPlug.NetPlugs.GetNetPlugByMacAddr(srcMac);
+            NetPlug netPlug = SoftPlug.NetPlugs.GetNetPlugByMacAddr(SrcMacAddr);
             if (netPlug == null)
                 return true;
 
@@ -429,7 +428,7 @@ namespace TeldeRel
 
             // The MID is written before the header because MELength must be known to fill the
             // MELEN byte.
-            packet[MMEoffset + GetFirmwareVersionFields.MID_POS] = 32;
+            packet[MMEoffset + GetFirmwareVersionFields.MID_POS] = (byte)HomePlugMID.GetFirmwareVersion;
             MELength = (byte)(MELength + GetFirmwareVersionFields.MID_LEN);
 
             /* -------------------- */
@@ -438,7 +437,7 @@ namespace TeldeRel
             packet[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1; /* MCTRL = 'Contention Priority' */
             // The MEHDR value 18 selects the host-directed message type. The decoder reads the MID
             // of these messages from the first byte of the entry.
-            packet[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 18;
+            packet[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
             packet[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = MELength;
             // Bytes sent are the MAC header, then the MME header, then MELength bytes of entry.
             offset += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + MELength;
@@ -488,7 +487,7 @@ namespace TeldeRel
 
 			// Only type 2 frames carry an OUI and a masked MID. For other types MID and direction
 			// keep their defaults here, so the log line omits MID while it is 0.
-			if (MEHDR.Equals((byte)2)) /* vendor specific */
+			if (MEHDR.Equals((byte)HomePlugMETYPE.VendorSpecific)) /* vendor specific */
 			{
 				// A vendor-specific frame whose OUI differs is counted as incoherent and not
 				// decoded.

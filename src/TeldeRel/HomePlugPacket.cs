@@ -160,8 +160,7 @@ namespace TeldeRel
                 lastDeviceVersionLength = lastDeviceVersionString.Length; // PRQA S 3382
             }
             Array.Copy(data, dataOffset + LoaderGetDeviceVersionFields.RSP_STRING_POS, lastDeviceVersionString, 0, lastDeviceVersionLength);
-            Encoding enc = Encoding.GetEncoding("UTF-8");
-            SoftPlugLogger.Info("DecodeLoaderGetDeviceVersion Length=" + lastDeviceVersionLength + " String=" + enc.GetString(lastDeviceVersionString));
+            SoftPlugLogger.Info("DecodeLoaderGetDeviceVersion Length=" + lastDeviceVersionLength + " String=" + Encoding.GetEncoding("UTF-8").GetString(lastDeviceVersionString));
 
             return true;
 
@@ -388,7 +387,7 @@ namespace TeldeRel
             // MCTRL, MEHDR and MELEN are written after the payload because MELEN needs the final
             // dataLength. This reset frame uses MEHDR 0x12, while the other commands use 0x10.
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x12;
+            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.VendorSpecificFromHost;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = dataLength; // len
 
             // Unlike the other commands, the message length bytes are not counted here, so only
@@ -428,7 +427,7 @@ namespace TeldeRel
             encapsulatedData[dataStartPos + BootRomFieldsV1_6.MID_POS + 2] = 0;
             dataLength += BootRomFieldsV1_6.MID_LEN;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x10;
+            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = dataLength;
 
             // The frame is the MAC header, plus the management header, plus the MID, plus the
@@ -466,7 +465,7 @@ namespace TeldeRel
             encapsulatedData[dataStartPos + BootRomFieldsV1_6.MID_POS + 2] = 0;
             dataLength += BootRomFieldsV1_6.MID_LEN;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 0x10;
+            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = dataLength;
 
             encapsulatedDataLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + dataLength + (int)BootRomFieldsV1_6.MSGLENGTH_LEN;
@@ -505,7 +504,7 @@ namespace TeldeRel
             dataLength += BootRomFieldsV1_6.MID_LEN;
 
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16;
+            encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
             encapsulatedData[HomePlugFields.HOMEPLUG_MMEHEADER_POS + HomePlugFields.HOMEPLUG_MELEN_POS] = dataLength;
 
             encapsulatedDataLen += HomePlugFields.HOMEPLUG_MMEHEADER_LEN + dataLength + (int)BootRomFieldsV1_6.MSGLENGTH_LEN;
@@ -538,7 +537,7 @@ namespace TeldeRel
             uint dataStartPos = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16;
+            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
 
@@ -587,7 +586,7 @@ namespace TeldeRel
             uint dataStartPos = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16;
+            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
 
@@ -633,7 +632,7 @@ namespace TeldeRel
             uint dataStartPos = HomePlugFields.HOMEPLUG_MMEHEADER_POS;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MCTRL_POS] = 1;
-            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = 16;
+            encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MEHDR_POS] = (byte)HomePlugMETYPE.BootRom;
 
             encapsulatedData[dataStartPos + HomePlugFields.HOMEPLUG_MELEN_POS] = BootRomFieldsV1_6.MME_LEN;
 
