@@ -87,33 +87,31 @@ namespace SoftPlugMib
 
 			if (_type == HomePlugKeyType.HomePlug14M85M_NEK || _type == HomePlugKeyType.HomePlug14M85M_DEK)
 			{
-				Encoding enc = System.Text.Encoding.ASCII;
-				byte[] mora = enc.GetBytes(_key);
+				byte[] passphraseBytes = System.Text.Encoding.ASCII.GetBytes(_key);
 
 				// Nouvelle méthode type MD5
 				SoftPlugEncryption.MD5_pGenerateHomePlugKey pGenerateHomePlugKey =
 					new SoftPlugEncryption.MD5_pGenerateHomePlugKey();
 
 				// Only the first NEK_LEN (8) bytes of the digest become the key.
-				byte[] mdbpassword = pGenerateHomePlugKey.MD5_GenerateHomePlugKey(mora);
+				byte[] digest = pGenerateHomePlugKey.MD5_GenerateHomePlugKey(passphraseBytes);
                 _keyx = new Byte[HomePlugKeyFields.NEK_LEN];
-                Array.Copy(mdbpassword, 0, _keyx, 0, HomePlugKeyFields.NEK_LEN);
+                Array.Copy(digest, 0, _keyx, 0, HomePlugKeyFields.NEK_LEN);
 			}
 			else
 			{
 				// The buffer is zero-filled, so a passphrase of at most 24 bytes is always
 				// followed by NUL bytes, where the engine's secret ends.
-				byte[] jiom = new Byte[65];
+				byte[] paddedPassphrase = new Byte[65];
 				CSHA256Engine sha256 = new CSHA256Engine();
-				Encoding ascie = System.Text.Encoding.ASCII;
-				byte[] bk = ascie.GetBytes(_key);
-				Array.Clear(jiom, 0, jiom.Length);
-				Array.Copy(bk, 0, jiom, 0, bk.Length);
+				byte[] passphraseBytes = System.Text.Encoding.ASCII.GetBytes(_key);
+				Array.Clear(paddedPassphrase, 0, paddedPassphrase.Length);
+				Array.Copy(passphraseBytes, 0, paddedPassphrase, 0, passphraseBytes.Length);
                 byte[] nmk;
                 if (_type == HomePlugKeyType.HomePlugAV_NMK)
-                	nmk = sha256.HashNMK(jiom);
+                	nmk = sha256.HashNMK(paddedPassphrase);
                 else
-                	nmk = sha256.HashDAK(jiom);
+                	nmk = sha256.HashDAK(paddedPassphrase);
                 // The first 16 bytes of the 32-byte digest are the key.
                 _keyx=new Byte[HomePlugKeyFields.AV_NMK_LEN];
                 Array.Copy(nmk, _keyx, _keyx.Length);

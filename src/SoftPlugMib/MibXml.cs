@@ -183,11 +183,11 @@ namespace SoftPlugMib
                         // these elements.
                         if( sta is StationIpVideo)
                         {
-                           StationIpVideo spIpVdeo = (StationIpVideo) spIp;
-                           if(spIpVdeo.StaVideoCfgName != null)
-                              xwMib.WriteElementString("VideoName",spIpVdeo.StaVideoCfgName);
-                           xwMib.WriteElementString("VideoRefresh",spIpVdeo.StaVideoCfgRefresh.ToString());
-                           xwMib.WriteElementString("VideoResolution",spIpVdeo.StaVideoCfgResolution.ToString());
+                           StationIpVideo spIpVideo = (StationIpVideo) spIp;
+                           if(spIpVideo.StaVideoCfgName != null)
+                              xwMib.WriteElementString("VideoName",spIpVideo.StaVideoCfgName);
+                           xwMib.WriteElementString("VideoRefresh",spIpVideo.StaVideoCfgRefresh.ToString());
+                           xwMib.WriteElementString("VideoResolution",spIpVideo.StaVideoCfgResolution.ToString());
                         }
                         if( sta is StationIpWifi)
                         {

@@ -59,14 +59,12 @@ namespace SoftPlugMib
 
     public NetPlug(byte[] _macAddr)
     {
-      String s = HexEncoding.ToString(_macAddr);
-      NetPlugCreate(s, null, null, false, NetPlugType.UNKNOWN, null);
+      NetPlugCreate(HexEncoding.ToString(_macAddr), null, null, false, NetPlugType.UNKNOWN, null);
     }
 
     public NetPlug(byte[] _macAddr, Segment _segment)
     {
-      String s = HexEncoding.ToString(_macAddr);
-      NetPlugCreate(s, null, null, false, NetPlugType.UNKNOWN, _segment);
+      NetPlugCreate(HexEncoding.ToString(_macAddr), null, null, false, NetPlugType.UNKNOWN, _segment);
     }
 
     public NetPlug(String _macAddr, String _name, String _DEK, NetPlugType _type, Segment _segment, bool _config)

@@ -56,25 +56,25 @@ namespace SoftPlugMib
 				throw new ArgumentNullException("_segNEK"); 
 			}
 
-			HomePlugKey str = new HomePlugKey(_segNEK, 
+			HomePlugKey key = new HomePlugKey(_segNEK, 
 				(_segType == SegmentType.HomePlug14M85M)? HomePlugKeyType.HomePlug14M85M_NEK : HomePlugKeyType.HomePlugAV_NMK);
-            Debug.WriteLine("   ....NEK=" + str);
+            Debug.WriteLine("   ....NEK=" + key);
 
 
 			// The duplicate-key check comes before naming, so a default key already in use fails
 			// here instead of getting a numbered name.
-			if (/*@null@*/SoftPlug.Segments.GetSegmentByNEK(str) != null) { 
-				throw new ArgumentException("Duplicate NEK : " + str);
+			if (/*@null@*/SoftPlug.Segments.GetSegmentByNEK(key) != null) { 
+				throw new ArgumentException("Duplicate NEK : " + key);
 			}
 			// A null name is replaced by a generated one; an explicit name must still be unique.
 			if (_segName == null) {
-				_segName = this.nomParDefaut(str);
+				_segName = this.nomParDefaut(key);
 			}
 			if (/*@null@*/SoftPlug.Segments.GetSegmentByName(_segName) != null) { 
 				throw new ArgumentException("Duplicate name : " + _segName);
 			}
 			this.name = _segName;
-			this.NEK = str;
+			this.NEK = key;
 			this.config = false;
 			this.type = _segType;
             // Flags the segment tree as changed so views can refresh.
@@ -92,21 +92,21 @@ namespace SoftPlugMib
 			if (_segNEKx == null) { 
 				throw new ArgumentNullException("_segNEKx"); 
 			}
-			HomePlugKey str = new HomePlugKey(_segNEKx,
+			HomePlugKey key = new HomePlugKey(_segNEKx,
 				(_segType == SegmentType.HomePlug14M85M)? HomePlugKeyType.HomePlug14M85M_NEK : HomePlugKeyType.HomePlugAV_NMK);
 
-			if (/*@null@*/SoftPlug.Segments.GetSegmentByNEK(str) != null) { 
-				throw new ArgumentException("Duplicate NEK : " + str);
+			if (/*@null@*/SoftPlug.Segments.GetSegmentByNEK(key) != null) { 
+				throw new ArgumentException("Duplicate NEK : " + key);
 			}
 
 			if (_segName == null) {
-				_segName = this.nomParDefaut(str);
+				_segName = this.nomParDefaut(key);
 			}
 			if (/*@null@*/SoftPlug.Segments.GetSegmentByName(_segName) != null) { 
 				throw new ArgumentException("Duplicate name : " + _segName);
 			}
 			this.name = _segName;
-			this.NEK = str;
+			this.NEK = key;
 			this.config = false;
 			this.type = _segType;
             SoftPlug.TreeModif.Segments = true;
