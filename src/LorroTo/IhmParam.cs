@@ -36,10 +36,9 @@ namespace LorroTo
             // Chemin de l'installation
             try
             {
-                RegistryKey hklm = Registry.LocalMachine;
                 // If the key is absent, OpenSubKey returns null and the next line throws; the
                 // catch below absorbs it and both folders stay null until the fallback.
-                RegistryKey spKey = hklm.OpenSubKey("SOFTWARE\\LEA\\SoftPlug");
+                RegistryKey spKey = Registry.LocalMachine.OpenSubKey("SOFTWARE\\LEA\\SoftPlug");
                 SoftPlugDataDir = (string)spKey.GetValue("Data");
                 // A missing "Program" value makes GetDirectoryName return null, so SoftPlugProgDir
                 // can be null while SoftPlugDataDir is valid.

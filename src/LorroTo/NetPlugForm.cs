@@ -335,7 +335,7 @@ namespace LorroTo
                         sAide.Append(mainForm.RM.GetString("NetPlug.Aide.002"));
                     // A root 85M plug at version 0x0105 gets help text 006. This is the same
                     // condition that blocks ActiverNetPlug.
-                    if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == 0x0105)
+                    if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == HomePlugFirmwareVersion.V1_5)
                         sAide.Append(mainForm.RM.GetString("NetPlug.Aide.006"));
                     if (_netPlug.NetPlugPresent)
                     {
@@ -603,7 +603,7 @@ namespace LorroTo
             DisplayNetPlug(_netPlug);
 
             StringBuilder sAide = new StringBuilder(256);
-            if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == 0x0105)
+            if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == HomePlugFirmwareVersion.V1_5)
                 sAide.Append(mainForm.RM.GetString("NetPlug.Aide.006"));
 
             // erreurs
@@ -1311,7 +1311,7 @@ namespace LorroTo
         private void ActiverNetPlug(NetPlugForm _netPlugForm, NetPlug _netPlug)
         {
             // erreurs d'activation
-            if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == 0x0105)
+            if (_netPlug.NetPlugIsRoot && _netPlug.NetPlugProtocol == SoftPlugMib.HomePlugProtocol.HomePlug85M && _netPlug.NetPlugVersion == HomePlugFirmwareVersion.V1_5)
             {
                 Message.Err((mainForm.RM.GetString("NetPlug.Aide.006")));
                 return;

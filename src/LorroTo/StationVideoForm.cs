@@ -158,7 +158,7 @@ namespace LorroTo
 		/// Vérifie la saisie sans changer la station : en adresse fixe, aucun champ vide, puis
 		/// chaque adresse lisible. Seule la première erreur est signalée.
 		/// </summary>
-		public Boolean ValiderModif(StationVideoForm _stationForm, StationIpVideo _station)
+		public Boolean ValiderModif(StationVideoForm _stationVideoForm, StationIpVideo _station)
 		{
 			if (IhmStationVideoAvecDhcp.Checked)
 				return true;
@@ -189,7 +189,7 @@ namespace LorroTo
 		/// Ecrit la saisie dans la station ; vrai si une valeur a changé. Une adresse illisible
 		/// laisse la station intacte et rend faux.
 		/// </summary>
-		public Boolean Modifier(StationVideoForm _stationForm, StationIpVideo _station)
+		public Boolean Modifier(StationVideoForm _stationVideoForm, StationIpVideo _station)
 		{
 			bool _dhcp = IhmStationVideoAvecDhcp.Checked;
 			IPAddress _ipAddr = null, _ipMask = null, _ipGw = null;

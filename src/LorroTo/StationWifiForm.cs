@@ -232,7 +232,7 @@ namespace LorroTo
 		/// In fixed mode the fields are checked in order: first that none is empty, then that each
 		/// parses. Only the first failure is reported, and the method then returns false.
 		/// </summary>
-		public Boolean ValiderModif(StationWifiForm _stationForm, SoftPlugMib.StationIpWifi _station)
+		public Boolean ValiderModif(StationWifiForm _stationWifiForm, SoftPlugMib.StationIpWifi _station)
 		{
 			if (IhmStationWifiAvecDhcp.Checked)
 			{
@@ -291,7 +291,7 @@ namespace LorroTo
 		/// before writing anything, so the station is left untouched. It returns false too when the
 		/// input is valid but nothing changed, so false alone does not mean an error.
 		/// </summary>
-		public Boolean Modifier(StationWifiForm _stationForm, SoftPlugMib.StationIpWifi _station)
+		public Boolean Modifier(StationWifiForm _stationWifiForm, SoftPlugMib.StationIpWifi _station)
 		{
 			System.Net.IPAddress ipAddr = null;
 			System.Net.IPAddress ipMask = null;
@@ -410,18 +410,18 @@ namespace LorroTo
 		/// </summary>
 		public class StationWifiCanalItem
 		{
-			string typeText;
+			string canalText;
 			SoftPlugMib.StationIpWifiCanal canal;
 
 			public StationWifiCanalItem(SoftPlugMib.StationIpWifiCanal _canal, string _texte)
 			{
 				canal    = _canal;
-				typeText =  _texte;
+				canalText =  _texte;
 			}
 
 			public string Text
 			{
-				get { return typeText; }
+				get { return canalText; }
 			}
 
 			public SoftPlugMib.StationIpWifiCanal Value
