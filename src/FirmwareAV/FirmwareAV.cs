@@ -157,7 +157,7 @@ namespace FirmwareAV
 		  {
 				for (int wait = 0; wait < _ms; wait += 10)
 				{
-					 if (HomePlugAVPacket.lastConfirmMMTYPE == (int)_request + 1)
+					 if (HomePlugAVPacket.lastConfirmMMTYPE == (int)_request + HomePlugAVFields.MMTYPE_CNF)
 						  return HomePlugAVPacket.lastConfirmStatus == 0;
 					 Thread.Sleep(10);
 				}

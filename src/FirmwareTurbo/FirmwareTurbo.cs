@@ -250,14 +250,12 @@ namespace FirmwareTurbo
 
 		  public static implicit operator string(MACAddress ma)
 		  {
-				string st = ma.macaddress[0].ToString("X02") + ":" +
+				return ma.macaddress[0].ToString("X02") + ":" +
 								ma.macaddress[1].ToString("X02") + ":" +
 								ma.macaddress[2].ToString("X02") + ":" +
 								ma.macaddress[3].ToString("X02") + ":" +
 								ma.macaddress[4].ToString("X02") + ":" +
 								ma.macaddress[5].ToString("X02");
-
-				return st;
 		  }
 
 		  /// <summary>

@@ -82,29 +82,17 @@ namespace FirmwareTurbo1_8
 
 		  public int LoadConfigBlock(ref byte[] configBlock)
 		  {
-				int iLoaded;
-
-				iLoaded = LoadResFile(ref configBlock, ConfigBlockFileStr);
-
-				return iLoaded;
+				return LoadResFile(ref configBlock, ConfigBlockFileStr);
 		  }
 
 		  public int LoadSFLDBlock(ref byte[] SFLD)
 		  {
-				int iLoaded;
-
-				iLoaded = LoadResFile(ref SFLD, SoftLoaderFileStr);
-
-				return iLoaded;
+				return LoadResFile(ref SFLD, SoftLoaderFileStr);
 		  }
 
 		  public int LoadMACBlock(ref byte[] MAC)
 		  {
-				int iLoaded;
-
-				iLoaded = LoadResFile(ref MAC, MACFirmwareFileStr);
-
-				return iLoaded;
+				return LoadResFile(ref MAC, MACFirmwareFileStr);
 		  }
 
 		  /// <summary>
