@@ -150,11 +150,11 @@ namespace PlugSim
                     Array.Copy(_f, p, r, 21, 8);
                     break;
                 case 0xA028: // VS_MOD_NVM: the image written goes to the NVM
-                    bool nok = _f[p] == 1 && _a.AvWritten != null;
+                    bool nvmOk = _f[p] == 1 && _a.AvWritten != null;
                     r = AvConfirm(_a, _host, _mmtype, 2);
-                    r[20] = (byte)(nok ? 0 : 1);
+                    r[20] = (byte)(nvmOk ? 0 : 1);
                     r[21] = _f[p];
-                    if (nok)
+                    if (nvmOk)
                     {
                         _a.AvNvm = _a.AvWritten;
                         _a.AvWritten = null;
